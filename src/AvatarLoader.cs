@@ -13,7 +13,7 @@ public class AvatarLoader : BaseClass {
 	float? scale;
 
 	// Loads a built-in avatar by number or an image from a URL
-	public void Load (string s,bool cache,bool resize=false) {
+	public void Load (string s,bool cache=false,bool resize=false) {
 		if (scale == null) scale = tc.localScale.x;
 		this.resize = resize;
 		this.cache = cache;

@@ -14,6 +14,11 @@ public class AwardPopup : BaseClass {
 	public SmartTextMesh title;
 	public SmartTextMesh description;
 
+	void Awake() {
+		instance = this;
+		gc.SetActive(false);
+	}
+
 
 
 	//==========================================

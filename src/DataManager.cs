@@ -152,7 +152,7 @@ public class DataManager : BaseClass {
 		}
 
 		Settings.audioOffsetDefault = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetFloat("default_audio_offset", Settings.audioOffsetDefault);
-		Settings.displayOffsetDefault = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetFloat("display_audio_offset", Settings.displayOffsetDefault);
+		Settings.displayOffsetDefault = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetFloat("default_display_offset", Settings.displayOffsetDefault);
 
 			Http.Request("https://data.rhythmsync.example/interface/?action=get_sync&platform="+p+"&device="+WWW.EscapeURL(m),
 			             delegate(Dictionary<string, object> result, string[] errors) {
@@ -185,9 +185,6 @@ public class DataManager : BaseClass {
 			                                        
 			                                        if(val != -1000)
 			                                        {
-			                                            // This stores under default_display_offset while
-			                                            // startup reads display_audio_offset, so the saved
-			                                            // value is not read back on the next launch.
 			                                            CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetFloat("default_display_offset", val);
 			                                            Settings.displayOffsetDefault = val;
 			                                        }

@@ -10,7 +10,7 @@ public class GameServicesWrapper {
 	/// </summary>
 	public static void SubmitScore(Song song, int score, int coins)
 	{
-		Http.Request(Settings.server + "?action=submit_score&session_id="+User.session+"&song="+song.internalName.Replace(" ", "%20")+"&score="+score+"&difficulty="+(song.selectedDifficulty==Song.Difficulty.Easy?"easy":"hard")+"&coins="+coins,
+		Http.Request(Settings.server + "?action=submit_score&session_id="+User.session+"&song="+song.internalName.Replace(" ", "%20")+"&score="+score+"&difficulty="+(song.selectedDifficulty==Song.Difficulty.EASY?"easy":"hard")+"&coins="+coins,
 		             delegate(Dictionary<string, object> result, string[] errors) {
 			return;
 		}, 3, true, true, true);

@@ -33,7 +33,7 @@ public class Http : BaseClass
 
     public List<string> queue = new List<string>();
 
-    public static void Request(string url, HttpHandler handler, int tries, bool requiresSession, bool force = false, bool store = false)
+    public static void Request(string url, HttpHandler handler, int tries = 3, bool requiresSession = true, bool force = false, bool store = false)
     {
         instance.StartCoroutine(instance.CoRequest(url, null, handler, tries, requiresSession, force, store));
     }

@@ -60,7 +60,7 @@ public class Results : MenuScreen {
 			int worst = (int) Game.instance.score + (int)Game.instance.combo * 33, worstScore = -1;
 			List<ScoreItem> scores;
 				
-			if (Game.instance.song.selectedDifficulty == (int) DifficultyLevel.EASY) {
+			if (Game.instance.song.selectedDifficulty == Song.Difficulty.EASY) {
 				worstScore = Game.instance.song.worstEasy;
 				scores = Game.instance.song.scoresEasy;
 			} else {
@@ -186,7 +186,7 @@ public class Results : MenuScreen {
 		
 		// Easy divides the tier's coins by 3 and hard by 2, rounding up; e.g. 10 coins become 4 on
 		// easy and 5 on hard, and 0 stays 0.
-		if (Game.instance.song.selectedDifficulty == (int) DifficultyLevel.EASY) {
+		if (Game.instance.song.selectedDifficulty == Song.Difficulty.EASY) {
 			coins = (int) Mathf.Ceil(coins/3f);
 		} else {
 			coins = (int) Mathf.Ceil(coins/2f);
@@ -314,7 +314,7 @@ public class Results : MenuScreen {
 		
 		int previousHighscore;
 		
-		if (Game.instance.song.selectedDifficulty == (int) DifficultyLevel.EASY) {
+		if (Game.instance.song.selectedDifficulty == Song.Difficulty.EASY) {
 			lblEasy.gc.SetActive(true);
 			lblHard.gc.SetActive(false);
 			

@@ -101,6 +101,7 @@ public class Settings {
 	}
 	
 	public static string server = "https://data.example/interface/";
+	public static string leaderboard = "YOUR_LEADERBOARD_ID";
 	
 	private static bool _anims = ObscuredPrefs.GetInt("anims", 1) == 1;
 	public static bool anims {

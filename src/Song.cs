@@ -220,7 +220,7 @@ public class Song
 		return File.ReadAllText(Application.persistentDataPath + "/Songs/" + internalName + "/" + internalName + " - " + (selectedDifficulty == Difficulty.EASY ? "Easy" : "Hard") + ".ditto");
 	}
 
-	public void UpdateScores(bool force, ScoresHandler handler)
+	public void UpdateScores(bool force, ScoresHandler handler = null)
 	{
 		this.getCount++;
 		int getCount = this.getCount;

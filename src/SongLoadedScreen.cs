@@ -169,7 +169,7 @@ public class SongLoadedScreen : MenuScreen {
     }
     
     public void Play() {
-        if(Game.instance.powerUp != Game.PowerUp.None) {
+        if(Game.instance.powerUp != Game.PowerUp.NONE) {
             Overlay.instance.Show();
             
             // The game starts only after the server accepts the power-up; the result updates User,

@@ -78,8 +78,8 @@ public class SongSelectItem : BaseClass {
     // song's rating for the selected difficulty; a rating of 3 with 5 pips gives three bright and
     // two faint.
     for(int i=0;i<difficulty.Length;i++) {
-     difficulty[i].sprite.color = new Color(1f,1f,1f,(i<(song.selectedDifficulty == Song.Difficulty.EASY?song.difficultyEasy:song.difficultyHard))?1f:0.25f);
-     difficulty[i].sprite.sprite = song.selectedDifficulty == Song.Difficulty.EASY?difficultyEasy:difficultyHard;
+     difficulty[i].sc.color = new Color(1f,1f,1f,(i<(song.selectedDifficulty == Song.Difficulty.EASY?song.difficultyEasy:song.difficultyHard))?1f:0.25f);
+     difficulty[i].sc.sprite = song.selectedDifficulty == Song.Difficulty.EASY?difficultyEasy:difficultyHard;
     }
     
     return hasChanged;
@@ -202,13 +202,13 @@ public class SongSelectItem : BaseClass {
    if(song.selectedDifficulty == Song.Difficulty.EASY) {
     btnEasy.enabled = true;
     btnHard.enabled = false;
-    btnEasy.sprite.sprite = btnEasy.normalState = easyOn;
-    btnHard.sprite.sprite = btnHard.normalState = hardOff;
+    btnEasy.sc.sprite = btnEasy.normalState = easyOn;
+    btnHard.sc.sprite = btnHard.normalState = hardOff;
    } else {
     btnEasy.enabled = false;
     btnHard.enabled = true;
-    btnEasy.sprite.sprite = btnEasy.normalState = easyOff;
-    btnHard.sprite.sprite = btnHard.normalState = hardOn;
+    btnEasy.sc.sprite = btnEasy.normalState = easyOff;
+    btnHard.sc.sprite = btnHard.normalState = hardOn;
    }
   }
 
@@ -250,29 +250,29 @@ public class SongSelectItem : BaseClass {
         title.UnwrappedText = song.displayName;
         title.NeedsLayout = true;
       }
-      btnStop.sprite.enabled = false;
-      btnPreview.sprite.enabled = false;
-      btnPlay.sprite.enabled = false;
-      btnEasy.sprite.enabled = false;
-      btnHard.sprite.enabled = false;
-      lblPlay.sprite.enabled = false;
+      btnStop.sc.enabled = false;
+      btnPreview.sc.enabled = false;
+      btnPlay.sc.enabled = false;
+      btnEasy.sc.enabled = false;
+      btnHard.sc.enabled = false;
+      lblPlay.sc.enabled = false;
       btnPreview.collider2D.enabled = false;
       btnPlay.collider2D.enabled = false;
       btnEasy.collider2D.enabled = false;
       btnHard.collider2D.enabled = false;  
       lockSprite.gameObject.SetActive(false);
       price.gameObject.SetActive(false);
-    } else if(!btnStop.sprite.enabled) {
+    } else if(!btnStop.sc.enabled) {
       SfxManager.Play(SfxType.DOWNLOADED);
       btnDownload.gameObject.SetActive(false);
       title.UnwrappedText = song.displayName.ToUpper();
       title.NeedsLayout = true;
-      btnStop.sprite.enabled = true;
-      btnPreview.sprite.enabled = true;
-      btnPlay.sprite.enabled = true;
-      btnEasy.sprite.enabled = true;
-      btnHard.sprite.enabled = true;
-      lblPlay.sprite.enabled = true;
+      btnStop.sc.enabled = true;
+      btnPreview.sc.enabled = true;
+      btnPlay.sc.enabled = true;
+      btnEasy.sc.enabled = true;
+      btnHard.sc.enabled = true;
+      lblPlay.sc.enabled = true;
       btnStop.collider2D.enabled = true;
       btnPreview.collider2D.enabled = true;
       btnPlay.collider2D.enabled = true;

@@ -117,15 +117,15 @@ public class SyncScreen : MenuScreen {
       if(sequencer.currentBeat*100f%100f < 25f) {
         if(!on) {
           if(cnt%2 == 0)
-            light1.sprite.sprite = lightOn;
+            light1.sc.sprite = lightOn;
           else
-            light2.sprite.sprite = lightOn;
+            light2.sc.sprite = lightOn;
           cnt++;
         }
         on = true;
       } else {
-        light1.sprite.sprite = lightOff;
-        light2.sprite.sprite = lightOff;
+        light1.sc.sprite = lightOff;
+        light2.sc.sprite = lightOff;
         on = false;
       }
     }

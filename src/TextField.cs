@@ -23,10 +23,10 @@ public class TextField : BaseClass {
       style.fontSize = (int)Mathf.Round(Screen.height/40f);
       prevSize = cam.orthographicSize;
     }
-    Vector3 a = cam.WorldToScreenPoint(sprite.bounds.center-new Vector3(sprite.bounds.size.x,-sprite.bounds.size.y)/2f);
+    Vector3 a = cam.WorldToScreenPoint(sc.bounds.center-new Vector3(sc.bounds.size.x,-sc.bounds.size.y)/2f);
     // GUI coordinates have y going down, screen points have y going up, so y is flipped.
     a.y = Screen.height-a.y;
-    Vector3 b = cam.WorldToScreenPoint(sprite.bounds.center+new Vector3(sprite.bounds.size.x,-sprite.bounds.size.y)/2f);
+    Vector3 b = cam.WorldToScreenPoint(sc.bounds.center+new Vector3(sc.bounds.size.x,-sc.bounds.size.y)/2f);
     b.y = Screen.height-b.y;
     Vector3 size = b-a;
     // The instance ID names the control so focus can be tested for this field alone.

@@ -99,7 +99,7 @@ public class TopSequencer:BaseClass {
 		start = e.beat - 2;
 	}
 
-	public void Clear (bool clearBottom) {
+	public void Clear (bool clearBottom = true) {
 		for (int i = 0 ; i < notes.Count ; i++) {
 			if (notes[i] != null)
 				notes[i].spawner.Retire(notes[i]);	

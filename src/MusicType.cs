@@ -1,0 +1,4 @@
+public enum MusicType {
+	None,
+	SELECT_MUSIC
+}
