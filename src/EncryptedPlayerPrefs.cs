@@ -29,9 +29,7 @@ public class EncryptedPlayerPrefs {
 	public static string SimpleEncrypt(string s)
 	{
 		string d = string.Empty;
-		// Only the first 15 characters are mapped, so longer inputs differing after that give the
-		// same checksum.
-		for (int i = 0; i < Mathf.Min(15, s.Length); i++)
+		for (int i = 0; i < s.Length; i++)
 		{
 			char c = s[i];
 			int result = c + 358 + c * 57; //just an example, can be whatever arbitrary
