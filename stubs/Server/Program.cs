@@ -29,7 +29,7 @@ static class Server
         { "LIFE", 30 }, { "REDEEMER", 45 }, { "ENDLESS_COMBO", 55 }, { "ENHANCEMENT", 70 }, { "IMMUNITY", 85 } };
     // Known devices ("platform|MANUFACTURER MODEL") with their audio and display offsets.
     static readonly Dictionary<string, (float audio, float display)> syncTable = new Dictionary<string, (float, float)> {
-        { "android|Standin Phone 1", (0.12f, 0.03f) } };
+        { "android|StandIn Phone", (0.12f, 0.03f) } };
     const string Mediation = "3\napplovin,unityads,admob,inmobi\nadmob,inmobi,applovin,unity";
     const string Key = "XOR_KEY_PLACEHOLDER";
     static readonly byte[] Png = Convert.FromBase64String(
