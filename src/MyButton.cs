@@ -370,7 +370,7 @@ public class MyButton : BaseClass {
 		}
 		
 		if(action == Actions.PAUSE) {
-			enabled = false;
+			isEnabled = false;
 			Game.instance.pauseScreen.Show();
 		}
 		

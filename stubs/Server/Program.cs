@@ -138,6 +138,9 @@ static class Server
             case "start_session": return NewSession(NewAccount());
             case "get_sync": return Sync(P(p, "platform"), P(p, "device"));
             case "purchase": return Error("purchase_invalid");
+            // The catalogue and the boards are public: the game asks for them before its first session.
+            case "get_songs": return GetSongs();
+            case "get_scores": return GetScores(P(p, "song"));
         }
         string sid = P(p, "session_id");
         sessions.TryGetValue(sid, out Account a);
@@ -150,8 +153,6 @@ static class Server
         Dictionary<string, object> reply;
         switch (action)
         {
-            case "get_songs": reply = GetSongs(); break;
-            case "get_scores": reply = GetScores(P(p, "song")); break;
             case "submit_score": reply = SubmitScore(a, p, sid); break;
             case "report_achievement":
                 if (P(p, "code") != "" && !a.Achievements.Contains(P(p, "code"))) a.Achievements.Add(P(p, "code"));
