@@ -58,7 +58,7 @@ static class Program
             case "click": Host.Click(Get(rest)); break;
             case "drag": Host.Drag(Get(string.Join(" ", w[1..^2])), F(w[^2]), F(w[^1])); break;
             case "type": Host.Type(Get(w[1]), rest.Substring(w[1].Length).Trim()); Host.Frame(); break;
-            case "gui": Host.PressGui(rest); break;
+            case "gui": Host.PressGui(rest.Replace("\\n", "\n")); break;
             case "answer": EtceteraAndroid.Answer(rest); break;
             case "screen": Host.SetScreen(int.Parse(w[1]), int.Parse(w[2])); break;
             case "offline": Host.offline = true; break;

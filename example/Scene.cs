@@ -463,9 +463,9 @@ public static class Scene
         var hg = sh.gameObject;
         Back(hg);
         Coins(hg);
-        Btn("Basic", hg, 0, 5, (A.PURCHASE, "dittobeat_basic"));
-        Btn("Standard", hg, 0, 3, (A.PURCHASE, "dittobeat_standard"));
-        Btn("Ultimate", hg, 0, 1, (A.PURCHASE, "dittobeat_ultimate"));
+        Btn("Basic", hg, 0, 5, (A.PURCHASE, "coins_basic"));
+        Btn("Standard", hg, 0, 3, (A.PURCHASE, "coins_standard"));
+        Btn("Ultimate", hg, 0, 1, (A.PURCHASE, "coins_ultimate"));
         var ads = O("Ads", hg, 0, -2);
         sh.ads = B(ads);
         Btn("RemoveAds", ads, 0, 0, (A.DISABLE_ADS, "db_remove_ads"));

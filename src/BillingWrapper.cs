@@ -53,6 +53,6 @@ public class BillingWrapper {
 	}
 
 	public static void Restore() {
-
+		GoogleIAB.queryInventory( new string[] {"db_remove_ads_permanently","db_remove_ads","db_remove_ads_6","dittobeat_basic","dittobeat_standard","dittobeat_ultimate"} );
 	}
 }

@@ -257,6 +257,7 @@ public class DataManager : BaseClass {
 					// A changed hash forces a fresh download even when auto download is off.
 					if(songs[j].hash != hash)
 					{
+						songs[j].hash = hash;
 						songs[j].autoDownload = true;
 						songs[j].downloaded = false;
 					}

@@ -52,6 +52,8 @@ public class DialogWrapper : BaseClass {
 
     bool toRet = false;
 
+    // Counted on every call, whether or not the prompt shows, so count is this call's number.
+    count++;
     if(count == 20) {
       DoShowRate();
       toRet = true;
@@ -63,8 +65,6 @@ public class DialogWrapper : BaseClass {
       toRet = true;
     }
 
-    // Counted on every call, whether or not the prompt showed.
-    count++;
     CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("rate_count", count);
     return toRet;
   }

@@ -143,10 +143,10 @@ public class SyncScreen : MenuScreen {
       float offset = 0f;
       float t = time;
       // Signed distance to the nearest tick of a 0.48 s grid; a tap at 1.00 s gives 0.04, a tap at
-      // 0.90 s gives 0.42, past half the period, so it is recorded as -0.42.
+      // 0.90 s is past half the period, so it is recorded as -0.06.
       float diff = t%0.48f;
       if((diff/0.48f)>=0.5f) {
-        offset = -diff;
+        offset = diff-0.48f;
       } else {
         offset = diff;
       }
@@ -203,7 +203,7 @@ public class SyncScreen : MenuScreen {
       }
       // The tap average overrides the display slider; it is negated to match the value shown on
       // screen.
-      Settings.displayOffset = -avg/offsets.Count;
+      Settings.displayOffset = displayOffset = -avg/offsets.Count;
     } else {
       Settings.displayOffset = displayOffset;
     }

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Threading;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -11,14 +13,9 @@ using System.Threading;
 /// <summary>Paths of the checkout and a fresh data folder for one run.</summary>
 static class Paths
 {
-    public static readonly string Root = FindRoot();
+    public static readonly string Root = Path.GetDirectoryName(Path.GetDirectoryName(Here()));
 
-    static string FindRoot()
-    {
-        string d = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(d, "src", "Assembly-CSharp.csproj"))) d = Path.GetDirectoryName(d);
-        return d;
-    }
+    static string Here([CallerFilePath] string path = "") => path;
 
     public static string NewData()
     {
@@ -28,13 +25,15 @@ static class Paths
     }
 }
 
-/// <summary>The server stand-in as its own process on a free loopback port.</summary>
+/// <summary>The server stand-in as its own process on a free loopback port, over the bundled songs and the
+/// server's own song folder (stubs/Server/Songs unless a test gives another), its request log kept.</summary>
 sealed class ServerStandIn : IDisposable
 {
     public readonly int Port;
     readonly Process process;
+    readonly List<string> log = new List<string>();
 
-    public ServerStandIn(int coins = 0)
+    public ServerStandIn(int coins = 0, string songs = null)
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
@@ -42,13 +41,13 @@ sealed class ServerStandIn : IDisposable
         l.Stop();
         var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
         foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Server.dll"), "--port", Port.ToString(), "--coins", coins.ToString(),
-                                      "--songs", Path.Combine(Paths.Root, "StreamingAssets", "Songs"), "--songs", Path.Combine(Paths.Root, "stubs", "Server", "Songs") })
+                                      "--songs", Path.Combine(Paths.Root, "StreamingAssets", "Songs"), "--songs", songs ?? Path.Combine(Paths.Root, "stubs", "Server", "Songs") })
             psi.ArgumentList.Add(a);
         process = Process.Start(psi);
-        process.OutputDataReceived += (s, e) => { };
+        process.OutputDataReceived += (s, e) => { lock (log) if (e.Data != null) log.Add(e.Data); };
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
-        for (int i = 0; i < 200; i++)
+        for (int i = 0; i < 600; i++)
         {
             try { Get("/interface/mediation_android.txt"); return; }
             catch (HttpRequestException) { Thread.Sleep(50); }
@@ -57,6 +56,9 @@ sealed class ServerStandIn : IDisposable
     }
 
     public string Url => "http://127.0.0.1:" + Port;
+
+    /// <summary>The requests served so far, one a line: METHOD URL -> outcome.</summary>
+    public string Log { get { Thread.Sleep(100); lock (log) return string.Join("\n", log); } }
 
     public string Get(string path)
     {
@@ -90,5 +92,21 @@ static class Start
         p.StandardInput.Close();
         if (!p.WaitForExit(180000)) { p.Kill(true); throw new TimeoutException("the start did not end"); }
         return outp.Result + err.Result;
+    }
+}
+
+/// <summary>The saved values (PlayerPrefs) a run left in its data folder, as the engine stand-in writes them.</summary>
+static class Prefs
+{
+    public static string Get(string data, string key)
+    {
+        string f = Path.Combine(data, "playerprefs.txt");
+        if (!File.Exists(f)) return null;
+        foreach (string line in File.ReadAllLines(f))
+        {
+            string[] p = line.Split('\t');
+            if (p.Length == 3 && p[1] == key) return p[2];
+        }
+        return null;
     }
 }

@@ -263,9 +263,12 @@ static class Server
         var list = new List<object>();
         foreach (var s in Songs())
         {
+            // info.txt "autodownload=0" lists a song the player downloads by hand.
+            var info = Info(s.dir);
             list.Add(new Dictionary<string, object> {
-                { "name", s.name }, { "hash", File.ReadAllLines(Path.Combine(s.dir, "hash.txt"))[0] }, { "auto", true },
-                { "title", Info(s.dir).TryGetValue("title", out string t) && t != "" ? t : s.name }, { "license", "" } });
+                { "name", s.name }, { "hash", File.ReadAllLines(Path.Combine(s.dir, "hash.txt"))[0] },
+                { "auto", !(info.TryGetValue("autodownload", out string a) && a == "0") },
+                { "title", info.TryGetValue("title", out string t) && t != "" ? t : s.name }, { "license", "" } });
         }
         return new Dictionary<string, object> { { "songs", list } };
     }

@@ -43,9 +43,9 @@ namespace UnityEngine
             Input.Reset();
             GUI.Reset();
             UI.InputField.Reset();
-            Screen.width = 1080;
-            Screen.height = 1920;
-            Screen.orientation = ScreenOrientation.Portrait;
+            Screen.width = heldW = 1080;
+            Screen.height = heldH = 1920;
+            Screen.orientation = ScreenOrientation.AutoRotation;
             Screen.autorotateToPortrait = Screen.autorotateToPortraitUpsideDown = Screen.autorotateToLandscapeLeft = Screen.autorotateToLandscapeRight = true;
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
             Random.rng = new System.Random(1234);
@@ -65,7 +65,7 @@ namespace UnityEngine
         }
 
         /// <summary>One frame of 1/60 s: Start, Update, coroutines, LateUpdate, OnGUI, end-of-frame destroys and level load.</summary>
-        public static void Frame() => Engine.Frame();
+        public static void Frame() { Turn(false); Engine.Frame(); }
 
         public static void Run(float seconds)
         {
@@ -146,7 +146,21 @@ namespace UnityEngine
 
         public static void PressGui(string label) => GUI.press = label;
 
-        public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
+        /// <summary>The phone is held at width x height; the screen turns with it only as far as
+        /// Screen.orientation and the autorotate flags allow (checked again every frame).</summary>
+        public static void SetScreen(int width, int height) { heldW = width; heldH = height; Turn(true); }
+
+        static int heldW, heldH;
+
+        static void Turn(bool tell)
+        {
+            var o = Screen.orientation;
+            bool land = heldW > heldH, ok = o == ScreenOrientation.AutoRotation
+                ? (land ? Screen.autorotateToLandscapeLeft || Screen.autorotateToLandscapeRight : Screen.autorotateToPortrait || Screen.autorotateToPortraitUpsideDown)
+                : land == (o == ScreenOrientation.LandscapeLeft || o == ScreenOrientation.LandscapeRight);
+            (Screen.width, Screen.height) = ok ? (heldW, heldH) : (heldH, heldW);
+            if (!ok && tell) Log("Host: screen stays " + Screen.width + "x" + Screen.height + ", orientation locked", null);
+        }
 
         /// <summary>By path "Root/Child/Grandchild", active or not.</summary>
         public static GameObject Find(string path) => Engine.FindPath(path);
