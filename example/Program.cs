@@ -5,7 +5,7 @@ using System.IO;
 using System.IO.Compression;
 using UnityEngine;
 
-static class Program
+public static class Program
 {
     static int Main(string[] args)
     {
@@ -85,7 +85,7 @@ static class Program
     }
 
     // The game package as the phone has it: StreamingAssets stored under "assets/".
-    static void MakePackage(string assets, string package)
+    public static void MakePackage(string assets, string package)
     {
         File.Delete(package);
         using var zip = ZipFile.Open(package, ZipArchiveMode.Create);

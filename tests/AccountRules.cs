@@ -6,15 +6,6 @@ using Xunit;
 // Rules under the account jobs, in-process: saved-value checksums, server replies into User, error texts, award data.
 public class AccountRules
 {
-    // A fresh engine, offline (so User's first touch sends nothing), torn down after.
-    static void WithEngine(Action test)
-    {
-        Host.Setup(Paths.NewData(), "", "");
-        Host.offline = true;
-        var dm = DataManager.instance;
-        try { test(); }
-        finally { DataManager.instance = dm; Host.TearDown(); }
-    }
 
     static DataManager NewDataManager()
     {
@@ -69,7 +60,7 @@ public class AccountRules
     }
 
     [Fact]
-    public void UserUpdate_TakesTheServerAccount_MergesAwards_LicensesSongs_StoresValues() => WithEngine(() =>
+    public void UserUpdate_TakesTheServerAccount_MergesAwards_LicensesSongs_StoresValues() => InProcess.WithEngine(() =>
     {
         var dm = NewDataManager();
         dm.songs = new List<Song> { new Song("Night Drive", "Night Drive", "h1", false), new Song("Tutorial", "Tutorial", "h2", true) };
@@ -106,10 +97,13 @@ public class AccountRules
         User.Update((Dictionary<string, object>)MiniJSON.Json.Deserialize(Ads("1", "0000-00-00 00:00:00")));
         Assert.True(User.adsDisabled);
         Assert.Equal(1, EncryptedPlayerPrefs.GetInt("ads_disabled_permanently", 0));
+        // The server taking it back turns ads on again (and leaves no ads-off state to later tests).
+        User.Update((Dictionary<string, object>)MiniJSON.Json.Deserialize(Ads("0", "0000-00-00 00:00:00")));
+        Assert.False(User.adsDisabled);
     });
 
     [Fact]
-    public void ConvertDate_ServerTimeIsUtcShownLocal() => WithEngine(() =>
+    public void ConvertDate_ServerTimeIsUtcShownLocal() => InProcess.WithEngine(() =>
     {
         string tz = Environment.GetEnvironmentVariable("TZ");
         Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
@@ -136,7 +130,7 @@ public class AccountRules
     }
 
     [Fact]
-    public void Countries_ExactCodeElseRestOfTheWorld() => WithEngine(() =>
+    public void Countries_ExactCodeElseRestOfTheWorld() => InProcess.WithEngine(() =>
     {
         var dm = NewDataManager();
         DataManager.Country C(string code) => new DataManager.Country { code = code, name = code };

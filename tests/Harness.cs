@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -108,5 +109,32 @@ static class Prefs
             if (p.Length == 3 && p[1] == key) return p[2];
         }
         return null;
+    }
+}
+
+/// <summary>The game's code run in the test process on the engine stand-in.</summary>
+static class InProcess
+{
+    /// <summary>A fresh engine, offline (so the game's first requests send nothing), torn down after.</summary>
+    public static void WithEngine(Action test)
+    {
+        Host.Setup(Paths.NewData(), "", "");
+        Host.offline = true;
+        var dm = DataManager.instance;
+        try { test(); }
+        finally { DataManager.instance = dm; Host.TearDown(); }
+    }
+
+    /// <summary>The scene loaded as the start loads it, from a fresh data folder; the caller tears it down.</summary>
+    public static void LoadScene(bool offline)
+    {
+        string data = Paths.NewData(), assets = Path.Combine(Paths.Root, "StreamingAssets"), package = Path.Combine(data, "game.apk");
+        Program.MakePackage(assets, package);
+        Host.Setup(data, package, assets);
+        Host.offline = offline;
+        Scene.root = Paths.Root;
+        Host.RegisterScene(Scene.Build);
+        Host.LoadScene();
+        Host.Run(0.1f);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -138,17 +137,9 @@ public class MenuRules
     [Fact]
     public void PrePlayPicksTheOpponentFromTheBoard()
     {
-        string data = Paths.NewData(), assets = Path.Combine(Paths.Root, "StreamingAssets"), package = Path.Combine(data, "game.apk");
-        using (var z = ZipFile.Open(package, ZipArchiveMode.Create))
-            foreach (string f in Directory.GetFiles(assets, "*", SearchOption.AllDirectories))
-                z.CreateEntryFromFile(f, "assets/" + Path.GetRelativePath(assets, f).Replace('\\', '/'));
-        Host.Setup(data, package, assets);
+        InProcess.LoadScene(false);
         try
         {
-            Scene.root = Paths.Root;
-            Host.RegisterScene(Scene.Build);
-            Host.LoadScene();
-            Host.Run(0.1f);
             Song song = DataManager.instance.songs[0];
             Game.instance.song = song;
             User.id = 7;

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -139,20 +138,11 @@ public class ScreenJobs
     [Fact]
     public void Job25_SceneWidgets_DoTheirFrameWork()
     {
-        string data = Paths.NewData(), assets = Path.Combine(Paths.Root, "StreamingAssets"), package = Path.Combine(data, "game.apk");
-        using (var z = ZipFile.Open(package, ZipArchiveMode.Create))
-            foreach (string f in Directory.GetFiles(assets, "*", SearchOption.AllDirectories))
-                z.CreateEntryFromFile(f, "assets/" + Path.GetRelativePath(assets, f).Replace('\\', '/'));
-        Host.Setup(data, package, assets);
-        Host.offline = true;
+        InProcess.LoadScene(true);
         bool anims = Settings.anims;
         float sound = Settings.sound;
         try
         {
-            Scene.root = Paths.Root;
-            Host.RegisterScene(Scene.Build);
-            Host.LoadScene();
-            Host.Run(0.1f);
             // The overlay's sorting layer set once it is shown, the Facebook iOS loader handing on its component.
             var overlay = Host.Find("Overlay").GetComponent<SpriteRenderer>();
             Overlay.instance.Show();

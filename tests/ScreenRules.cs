@@ -10,16 +10,9 @@ using Xunit;
 // network choice, the calibration tap offset.
 public class ScreenRules
 {
-    static void WithEngine(Action test)
-    {
-        Host.Setup(Paths.NewData(), "", "");
-        Host.offline = true;
-        try { test(); }
-        finally { Host.TearDown(); }
-    }
 
     [Fact]
-    public void CameraSizer_SearchesASizeBetweenMinAndMax_AnchorsAndMoversFollowTheScreen() => WithEngine(() =>
+    public void CameraSizer_SearchesASizeBetweenMinAndMax_AnchorsAndMoversFollowTheScreen() => InProcess.WithEngine(() =>
     {
         var go = new GameObject("Cam");
         go.SetActive(false);
@@ -80,7 +73,7 @@ public class ScreenRules
     static string Lists(InterstitialManager im) => im.rate + "|" + string.Join(",", im.networks) + "|" + string.Join(",", im.backups);
 
     [Fact]
-    public void GetNetworks_TakesAWellFormedFileAndSavesIt_IgnoresABrokenOne() => WithEngine(() =>
+    public void GetNetworks_TakesAWellFormedFileAndSavesIt_IgnoresABrokenOne() => InProcess.WithEngine(() =>
     {
         var go = new GameObject("IM");
         go.SetActive(false);
@@ -111,7 +104,7 @@ public class ScreenRules
     }
 
     [Fact]
-    public void Show_EveryRateCalls_FallsBackToBackups_NamedNetworkDirectly_NothingWhenAdsRemoved() => WithEngine(() =>
+    public void Show_EveryRateCalls_FallsBackToBackups_NamedNetworkDirectly_NothingWhenAdsRemoved() => InProcess.WithEngine(() =>
     {
         bool added = !User.achievements.Contains("ACHIEVEMENT_ID");
         if (added) User.achievements.Add("ACHIEVEMENT_ID");
@@ -154,7 +147,7 @@ public class ScreenRules
     });
 
     [Fact]
-    public void SyncTap_RecordsTheSignedDistanceToTheNearestBeat_ShowsTheNegatedMean() => WithEngine(() =>
+    public void SyncTap_RecordsTheSignedDistanceToTheNearestBeat_ShowsTheNegatedMean() => InProcess.WithEngine(() =>
     {
         var go = new GameObject("Sync");
         go.SetActive(false);
