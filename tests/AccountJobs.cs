@@ -4,29 +4,14 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Xunit;
+using static Start;
 
 // Jobs 11-15, 17, 19, 23 run through the start.
 public class AccountJobs
 {
-    // Each `look` block of the output (a block starts at the root "Cameras").
-    static List<string> Looks(string o)
-    {
-        var looks = new List<string>();
-        foreach (string line in o.Replace("\r", "").Split('\n'))
-        {
-            if (line == "Cameras") looks.Add("");
-            if (looks.Count > 0) looks[^1] += line + "\n";
-        }
-        return looks;
-    }
-
     static int Count(string text, string part) => text.Split(part).Length - 1;
 
     static JsonElement Json(string s) => JsonDocument.Parse(s).RootElement;
-
-    // The account behind the session the phone saved, as the server holds it.
-    static JsonElement Account(ServerStandIn s, string data) =>
-        Json(s.Get("/interface/?action=update_session&session_id=" + Prefs.Get(data, "session")));
 
     static List<string> Achievements(JsonElement account) =>
         account.GetProperty("achievements").EnumerateArray().Select(a => a.GetString()).ToList();

@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text.Json;
 using System.Threading;
 using UnityEngine;
 
@@ -94,6 +95,22 @@ static class Start
         if (!p.WaitForExit(180000)) { p.Kill(true); throw new TimeoutException("the start did not end"); }
         return outp.Result + err.Result;
     }
+
+    /// <summary>Each `look` block of what the start printed (a block starts at the root "Cameras"), with the log lines after it.</summary>
+    public static List<string> Looks(string o)
+    {
+        var looks = new List<string>();
+        foreach (string line in o.Replace("\r", "").Split('\n'))
+        {
+            if (line == "Cameras") looks.Add("");
+            if (looks.Count > 0) looks[^1] += line + "\n";
+        }
+        return looks;
+    }
+
+    /// <summary>The account behind the session the phone saved, as the server holds it.</summary>
+    public static JsonElement Account(ServerStandIn s, string data) =>
+        JsonDocument.Parse(s.Get("/interface/?action=update_session&session_id=" + Prefs.Get(data, "session"))).RootElement;
 }
 
 /// <summary>The saved values (PlayerPrefs) a run left in its data folder, as the engine stand-in writes them.</summary>

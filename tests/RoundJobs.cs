@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Text.Json;
 using Xunit;
+using static Start;
 using static RoundKit;
 
 // Rounds driven through the start with keys timed to the chart: the song (Night Drive, 120 bpm) starts a
@@ -55,17 +56,6 @@ static class RoundKit
         return sb.ToString();
     }
 
-    public static List<string> Looks(string o)
-    {
-        var looks = new List<string>();
-        foreach (string line in o.Replace("\r", "").Split('\n'))
-        {
-            if (line == "Cameras") looks.Add("");
-            if (looks.Count > 0) looks[^1] += line + "\n";
-        }
-        return looks;
-    }
-
     // A SpriteLabel's number: its shown digits, last digit first.
     public static int Number(string look, string path) =>
         int.Parse("0" + string.Concat(look.Split('\n').Where(l => l.StartsWith(path + "/Digit")).Select(l => l[^2]).Where(char.IsDigit).Reverse()));
@@ -74,11 +64,8 @@ static class RoundKit
     public static int HeartsOn(string look) => look.Split("[heart_on]").Length - 1;
     public static bool Has(string look, string path) => look.Split('\n').Any(l => l == path || l.StartsWith(path + " "));
 
-    public static JsonElement AccountOf(ServerStandIn s, string data) =>
-        JsonDocument.Parse(s.Get("/interface/?action=update_session&session_id=" + Prefs.Get(data, "session"))).RootElement;
-
     public static string Achievements(ServerStandIn s, string data) =>
-        string.Join(",", AccountOf(s, data).GetProperty("achievements").EnumerateArray().Select(a => a.GetString()));
+        string.Join(",", Account(s, data).GetProperty("achievements").EnumerateArray().Select(a => a.GetString()));
 
     public static float Pref(string data, string key) => float.Parse(Prefs.Get(data, key), CultureInfo.InvariantCulture);
 }
@@ -181,7 +168,7 @@ public class RoundJobs
         Assert.Contains("AwardPopup/Title \"Connected\"", la);
         Assert.Equal("9104", Prefs.Get(a, "highscore_easy_Night Drive"));
         Assert.Equal("100", Prefs.Get(a, "percentage_easy_Night Drive"));
-        var acc = AccountOf(s, a);
+        var acc = Account(s, a);
         Assert.Equal("4", acc.GetProperty("coins").GetString());
         Assert.Contains("ACHIEVEMENT_ID_ONLINE", Achievements(s, a));
         Assert.DoesNotContain("ACHIEVEMENT_ID_FIRST_SONG", Achievements(s, a));
@@ -199,7 +186,7 @@ public class RoundJobs
         Assert.Equal((73, 55), (Number(lb, "Menu/Results/Percentage"), Number(lb, "Menu/Results/Decimals")));
         Assert.Contains("Menu/Results/Coins \"You earned 2 coins\"", lb);
         Assert.False(Has(lb, "Menu/Results/Max"));
-        Assert.Contains("\"score\":\"6696\",\"user_id\":\"" + AccountOf(s, b).GetProperty("id").GetString() + "\"", s.Get("/interface/?action=get_scores&song=Night%20Drive"));
+        Assert.Contains("\"score\":\"6696\",\"user_id\":\"" + Account(s, b).GetProperty("id").GetString() + "\"", s.Get("/interface/?action=get_scores&song=Night%20Drive"));
     }
 
     [Fact]

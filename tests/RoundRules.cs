@@ -5,6 +5,7 @@ using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
+using static Start;
 using static RoundKit;
 
 public class RoundRules
@@ -143,7 +144,7 @@ public class RoundRules
         Assert.Contains("Menu/Results/Coins \"You earned 1 coins\"", l[1]);
         Assert.Contains("Menu/Results/Score1 \"4420\"", l[2]);
         Assert.Contains("Menu/Results/Coins \"\"", l[2]);
-        Assert.Equal("3", AccountOf(s, data).GetProperty("coins").GetString());
+        Assert.Equal("3", Account(s, data).GetProperty("coins").GetString());
         Assert.Equal("7920", Prefs.Get(data, "highscore_easy_Night Drive"));
         Assert.InRange(Pref(data, "percentage_easy_Night Drive"), 86.99f, 87f);
     }
@@ -180,7 +181,7 @@ public class RoundRules
         Assert.Contains("\nMenu/GameOver\n", l[5]);
         Assert.Equal((0, 3), (Score(l[6]), HeartsOn(l[6])));
         Assert.Contains("Menu/Results/Score1 \"0\"", l[7]);
-        Assert.Equal("15", AccountOf(s, data).GetProperty("coins").GetString());
+        Assert.Equal("15", Account(s, data).GetProperty("coins").GetString());
     }
 
     [Fact]
