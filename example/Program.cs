@@ -19,9 +19,10 @@ public static class Program
                 case "--data": data = args[++i]; break;
                 case "--facebook": FB.account = (v[0], v.Length > 1 ? v[1] : "", v.Length > 2 ? v[2] : ""); i++; break;
                 case "--twitter": TwitterSNS.account = new TwitterUserInfo { id = v[0], screenName = v.Length > 1 ? v[1] : v[0] }; i++; break;
+                case "--playgames": PlayGameServices.account = v[0]; i++; break;
                 case "--twitter-test": twitterTest = true; break;
                 default:
-                    Console.Error.WriteLine("usage: example [--data DIR] [--facebook ID,First,Last] [--twitter ID,screenName] [--twitter-test]");
+                    Console.Error.WriteLine("usage: example [--data DIR] [--facebook ID,First,Last] [--twitter ID,screenName] [--playgames ID] [--twitter-test]");
                     return 2;
             }
         }

@@ -42,5 +42,9 @@ public class AdmobConnector : IConnector
     public void Show()
     {
         AdMob.displayInterstital();
+        // Marked not loaded right after showing, so the same ad is not shown twice; the next one is
+        // asked for at once.
+        loaded = false;
+        AdMob.requestInterstital("ADMOB_INTERSTITIAL_UNIT_ID_1", "ADMOB_INTERSTITIAL_UNIT_ID_2");
     }
 }

@@ -88,6 +88,7 @@ public class AwardsScreen : MenuScreen {
 	void Update() {
 		if(prevWidth != Screen.width) {
 			prevWidth = Screen.width;
+			StopAllCoroutines();
 			StartCoroutine(Display());
 		}
 	}

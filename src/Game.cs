@@ -457,6 +457,7 @@ public class Game : BaseClass
 		{
 			if (e.lengthBeats > 0.5f)
 			{
+				buttonLeft.hold.Show(e.time, e.lengthTime);
 			}
 			buttonLeft.on = true;
 		}
@@ -464,6 +465,7 @@ public class Game : BaseClass
 		{
 			if (e.lengthBeats > 0.5f)
 			{
+				buttonRight.hold.Show(e.time, e.lengthTime);
 			}
 			buttonRight.on = true;
 		}
@@ -471,6 +473,7 @@ public class Game : BaseClass
 		{
 			if (e.lengthBeats > 0.5f)
 			{
+				buttonUp.hold.Show(e.time, e.lengthTime);
 			}
 			buttonUp.on = true;
 		}
@@ -478,6 +481,7 @@ public class Game : BaseClass
 		{
 			if (e.lengthBeats > 0.5f)
 			{
+				buttonDown.hold.Show(e.time, e.lengthTime);
 			}
 			buttonDown.on = true;
 		}
@@ -917,6 +921,7 @@ public class Game : BaseClass
 		
 		if (tutorialMode)
 		{
+			started = false;
 			MenuManager.instance.ShowScreen("Home");
 			GameServicesWrapper.ReportAchievement("ACHIEVEMENT_ID_PLACEHOLDER", 0f);
 		}

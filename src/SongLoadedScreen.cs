@@ -117,7 +117,9 @@ public class SongLoadedScreen : MenuScreen {
             avatarOther.Load(scores[opp].avatar, false, false);
             
             nameYou.text = User.name;
+            nameYou.GetComponent<TruncateText>().NeedsLayout = true;
             nameOther.text = scores[opp].username;
+            nameOther.GetComponent<TruncateText>().NeedsLayout = true;
             
             scoreOther.text = scores[opp].score.ToString();
             scoreYou.text = highscore.ToString();
@@ -134,6 +136,7 @@ public class SongLoadedScreen : MenuScreen {
             avatarSingle.Load(User.avatar, true, false);
             
             nameSingle.text = User.name;
+            nameSingle.GetComponent<TruncateText>().NeedsLayout = true;
 
             btnPowerup.tc.localPosition = new Vector3(0f, -2.8f);
         }

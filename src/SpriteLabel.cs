@@ -80,6 +80,9 @@ public class SpriteLabel : BaseClass {
 			delay -= MenuManager.deltaTime;
 		} else {
 			displayed = Mathf.Lerp(displayed, val, MenuManager.deltaTime * 20);
+			if(Mathf.Abs(displayed - val) < 0.01f) {
+				displayed = val;
+			}
 		}
 		int n = (int)Mathf.Ceil(displayed);
 		if(digits.Length > 10) {

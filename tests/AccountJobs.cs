@@ -29,13 +29,15 @@ public class AccountJobs
         string o = Start.Run(data, s, "wait 3\nclick Menu/Home/Settings\nclick Menu/Settings/Calibrate\nclick Menu/Sync/Confirm\nwait 0.05\nlook\nwait 0.1\nlook\n" +
             "click AwardPopup/Close\nclick Menu/Settings/Calibrate\nclick Menu/Sync/Confirm\nwait 0.5\nlook\n" +
             "click Menu/Settings/Back\nclick Menu/Home/Awards\nwait 3\nlook\nclick Menu/Awards/List/Award(Clone)\nlook\n" +
-            "click AwardPopup/Close\nscreen 1920 1080\nlook\nwait 3\nlook\nquit\n");
+            "click AwardPopup/Close\nscreen 1920 1080\nlook\nwait 3\nlook\n" +
+            "click Menu/Awards/Back\nclick Menu/Home/Awards\nwait 0.2\nscreen 1080 1920\nwait 3\nlook\nquit\n", "--playgames", "pg7");
         var l = Looks(o);
-        Assert.Equal(7, l.Count);
+        Assert.Equal(8, l.Count);
         Assert.DoesNotContain("AwardPopup", l[0]);
         Assert.Contains("AwardPopup/Icon [ACHIEVEMENT_ID_PLACEHOLDER]\nAwardPopup/Title \"Tuned In\"\nAwardPopup/Description \"Finish the tutorial", l[1]);
         Assert.DoesNotContain("AwardPopup", l[2]);
         Assert.Equal(1, Count(string.Join(",", Achievements(Account(s, data))), "ACHIEVEMENT_ID_PLACEHOLDER"));
+        Assert.Equal(1, Count(o, "Play Games: achievement ACHIEVEMENT_ID_PLACEHOLDER\n"));
 
         string[] awards = File.ReadAllLines(Path.Combine(Paths.Root, "Data", "awards.txt")).Where(x => x.Trim() != "").ToArray();
         var categories = awards.Select(x => x.Split(';')[3].Trim()).Distinct().Select(c => "Menu/Awards/List/Header(Clone)/Label \"" + c + "\"");
@@ -47,6 +49,9 @@ public class AccountJobs
         // A new width starts the layout over: one award a frame.
         Assert.Equal(1, Count(l[5], "Menu/Awards/List/Award(Clone) ["));
         Assert.Equal(awards.Length, Count(l[6], "Menu/Awards/List/Award(Clone) ["));
+        // Turned while the list fills: the layout starts over, once.
+        Assert.Equal(awards.Length, Count(l[7], "Menu/Awards/List/Award(Clone) ["));
+        Assert.Equal(categories, l[7].Split('\n').Where(x => x.StartsWith("Menu/Awards/List/Header(Clone)/Label")));
     }
 
     [Fact]
@@ -130,16 +135,22 @@ public class AccountJobs
         using var s = new ServerStandIn();
         string data = Paths.NewData();
         string o = Start.Run(data, s, "wait 3\nclick Menu/Home/Settings\nclick Menu/Settings/ConnectFacebook\nwait 1\nclick AwardPopup/Close\n" +
-            "click Menu/Settings/Avatar\nwait 1\nlook\nclick Menu/SelectAvatar/Grid/Item(Clone)\nwait 1\nlook\nquit\n", "--facebook", "555,Bo,Day");
+            "click Menu/Settings/Avatar\nwait 1\nlook\nclick Menu/SelectAvatar/Grid/Item(Clone)\nwait 1\nlook\n" +
+            "click Menu/Settings/Avatar\nwait 1\nclick Menu/SelectAvatar/Grid/Item(Clone)#4\nwait 0.2\nlook\nclick Menu/Settings/Back\nclick Menu/Home/Leaderboards\nwait 2\nlook\nquit\n",
+            "--facebook", "555,Bo,Day");
         var l = Looks(o);
         var items = l[0].Split('\n').Where(x => x.StartsWith("Menu/SelectAvatar/Grid/Item(Clone)")).ToArray();
         Assert.Equal(new[] { "Menu/SelectAvatar/Grid/Item(Clone) []" }.Concat(Enumerable.Range(1, 8).Select(i => "Menu/SelectAvatar/Grid/Item(Clone) [avatar" + i + "]")), items);
         Assert.Contains("Menu/Settings\n", l[1]);
         Assert.Contains("Menu/Settings/Avatar/Image []\n", l[1]);
         const string picture = "http://graph.facebook.com/555/picture?type=square&width=200&height=200";
-        Assert.Equal(picture, Prefs.Get(data, "avatar"));
-        Assert.Equal(picture, Account(s, data).GetProperty("avatar").GetString());
+        Assert.Contains("&avatar=" + Uri.EscapeDataString(picture) + "&", s.Log);
         Assert.True(File.Exists(Path.Combine(data, "cachedavatar.png")));
+        // A built-in avatar after the picture shows at once in Settings and on the board.
+        Assert.Contains("Menu/Settings/Avatar/Image [avatar3]\n", l[2]);
+        Assert.Contains("Menu/Leaderboards/List/Row(Clone)/Avatar [avatar3]\n", l[3]);
+        Assert.Equal("3", Prefs.Get(data, "avatar"));
+        Assert.Equal("3", Account(s, data).GetProperty("avatar").GetString());
     }
 
     [Fact]

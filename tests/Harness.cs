@@ -86,7 +86,7 @@ static class Start
         psi.ArgumentList.Add(data);
         foreach (string o in options) psi.ArgumentList.Add(o);
         string to = server == null ? "http://127.0.0.1:9" : server.Url;
-        psi.Environment["UNITY_STANDIN_HOSTS"] = "https://data.example=" + to + " https://data.rhythmsync.example=" + to + " http://graph.facebook.com=" + to;
+        psi.Environment["UNITY_STANDIN_HOSTS"] = "https://data.example=" + to + " https://data.rhythmsync.example=" + to + " http://graph.facebook.com=" + to + " http://www.neatplug.com=" + to;
         using var p = Process.Start(psi);
         var err = p.StandardError.ReadToEndAsync();
         var outp = p.StandardOutput.ReadToEndAsync();

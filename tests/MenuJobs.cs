@@ -73,10 +73,11 @@ public class MenuJobs
         Assert.Equal(session, Field(Account(s.Get, data), "session_id"));
 
         File.WriteAllText(mark, "");
-        o = Start.Run(data, s, ToList + "look\nquit\n");
+        o = Start.Run(data, s, ToList + "look\nclick " + Row + "#2/Lock\nquit\n");
         Assert.True(File.Exists(mark));
         Assert.DoesNotContain("/songs/", o);
         Assert.Equal(new[] { "NIGHT DRIVE", "PAID TRACK" }, Rows(Looks(o)[0]).Select(Title));
+        Assert.Contains("Dialog: Not enough coins | Would you like to purchase some coins?", o);
         Assert.Equal(session, Prefs.Get(data, "session"));
         Assert.Equal("1", Field(Account(s.Get, data), "id"));
     }
@@ -161,7 +162,7 @@ public class MenuJobs
         Player(s, "Alice", 900);
         Player(s, "Bob", 500);
         string data = Paths.NewData();
-        const string Details = ToDetails + "look\nclick Menu/SongDetails/Hard\nwait 0.3\nlook\nquit\n";
+        const string Details = ToDetails + "look\nclick Menu/SongDetails/Hard\nwait 1\nlook\nquit\n";
         string[] l = Looks(Start.Run(data, s, Details));
         Assert.Contains("Menu/SongDetails/Title \"NIGHT DRIVE\"", l[0]);
         Assert.Matches("Row\\(Clone\\) \\[row_normal\\]\n.*Rank \"1\"\n.*\n.*\n.*Name \"Alice\"", l[0]);
@@ -176,13 +177,15 @@ public class MenuJobs
         Assert.Single(Regex.Matches(l[0], "row_me"));
         Assert.Matches("Rank \"3\"\n.*\n.*\n.*Name \"Bob\"", l[0]);
         Assert.Matches("SongDetails/Highscore/Digit \\[0\\]\n.*\\[0\\]\n.*\\[6\\]", l[0]);
+        // No score on hard: the counter comes down to 0.
+        Assert.Equal(0, RoundKit.Number(l[1], "Menu/SongDetails/Highscore"));
     }
 
     [Fact]
     public void PrePlayPicksTheOpponentShowsTheAdAndHasThePowerUpConfirmed()
     {
         using var s = new ServerStandIn(40);
-        Player(s, "Alice", 900);
+        Player(s, "AliceOfWonderland", 900);
         Player(s, "Bob", 500);
         string data = Paths.NewData();
         string o = Start.Run(data, s, ToDetails + "click Menu/SongDetails/Play\nlook\nwait 0.5\nlook\nclick Menu/SongLoaded/Back\nwait 0.3\nclick Menu/SongDetails/Play\nwait 0.5\n" +
@@ -190,7 +193,9 @@ public class MenuJobs
             "offline\nclick Menu/SongLoaded/Play\nwait 0.3\nanswer Ok\nonline\nclick Menu/SongLoaded/Play\nwait 1\nlook\nquit\n");
         string[] l = Looks(o);
         Assert.DoesNotContain("Menu/SongLoaded/Play [", l[0]);
-        Assert.Contains("Menu/SongLoaded/Multi/NameOther \"Alice\"", l[0]);
+        // The opponent's long name is cut to the name's width on each visit.
+        Assert.Contains("Menu/SongLoaded/Multi/NameOther \"AliceOfWonde\"", l[1]);
+        Assert.Contains("Menu/SongLoaded/Multi/NameOther \"AliceOfWonde\"", l[2]);
         Assert.Contains("Menu/SongLoaded/Multi/ScoreOther \"900\"", l[0]);
         Assert.Contains("Menu/SongLoaded/Multi/NameYou \"Player3\"", l[0]);
         Assert.DoesNotContain("Menu/SongLoaded/Single", l[0]);

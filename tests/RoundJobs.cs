@@ -192,14 +192,16 @@ public class RoundJobs
     [Fact]
     public void Job10_TutorialShowsItsPanelsOnTheirEventsAndReturnsHomeWithItsAward()
     {
-        using var s = new ServerStandIn();
+        using var s = new SongServer();
+        s.Song("Zed Manual", "title=Zed Manual\nautodownload=0", "h1");
         string data = Paths.NewData();
         float[] at = { 1, 6, 10, 14, 18, 22, 26, 29, 32, 36 };
         string[] panel = { "HowToPlay", "Text1", "Text2", "Text3", "Watch", "Repeat", "Watch", null, "Repeat", "Ready" };
         var acts = at.Select(t => ((int)(t * 60), "look")).Append((F(41, Lead) + 3, "look"));
-        string o = Start.Run(data, s, "wait 3\nclick Menu/Home/Tutorial\n" + Timeline(acts) + "wait 10\nlook\nquit\n");
+        string o = s.Run(data, "wait 3\nclick Menu/Home/Tutorial\n" + Timeline(acts) + "wait 10\nlook\n" +
+            "click Menu/Home/Play\nwait 0.3\nclick Menu/SongSelect/List/Item(Clone)/Download\nwait 2\nlook\nquit\n");
         var l = Looks(o);
-        Assert.Equal(12, l.Count);
+        Assert.Equal(13, l.Count);
         for (int i = 0; i < at.Length; i++)
         {
             int j = i < 5 ? i : i + 1;
@@ -213,7 +215,9 @@ public class RoundJobs
         Assert.DoesNotContain("\nGame\n", l[11]);
         Assert.DoesNotContain("Menu/Results", o);
         Assert.Contains("AwardPopup/Title \"Tuned In\"", l[11]);
-        Assert.Contains("ACHIEVEMENT_ID_PLACEHOLDER", Achievements(s, data));
+        Assert.Contains("ACHIEVEMENT_ID_PLACEHOLDER", s.Get("/interface/?action=update_session&session_id=" + Prefs.Get(data, "session")));
+        // After the tutorial a manual download runs at once.
+        Assert.Contains("Menu/SongSelect/List/Item(Clone)/Play [button_play]", l[12]);
     }
 
     [Fact]
@@ -223,7 +227,7 @@ public class RoundJobs
         string data = Paths.NewData();
         string round = Timeline(Keys(LeadRetry, Easy)) + "wait 5\nlook\n";
         string c = ToSongLoaded + Play + Timeline(Keys(Lead, Easy)) + "wait 5\nlook\n" +
-                   string.Concat(Enumerable.Repeat("click Menu/Results/Retry\n" + round, 19)) + "answer Rate\nwait 1\nlook\nquit\n";
+                   string.Concat(Enumerable.Repeat("click Menu/Results/Retry\n" + round, 19)) + "answer Rate\nwait 0.2\nlook\nquit\n";
         string o = Start.Run(data, s, c);
         var l = Looks(o);
         Assert.Equal(21, l.Count);
@@ -234,6 +238,7 @@ public class RoundJobs
         Assert.Contains(prompt, l[18]);
         Assert.Equal("20", Prefs.Get(data, "rate_count"));
         Assert.Contains("Dialog: answered Rate", l[19]);
+        // Looked at before an award of this results screen (delayed 2 s) can take the popup over.
         Assert.Contains("AwardPopup/Title \"Critic\"", l[20]);
         Assert.Contains("ACHIEVEMENT_ID_RATE_PLACEHOLDER", Achievements(s, data));
     }

@@ -112,17 +112,20 @@ public class RoundRules
             (19, 'R'), (24, 'L'), (25, 'R'), (25.5f, 'L'), (26, 'U'), (26.5f, 'D'), (27, 'U'), (34, 'U'), (34.5f, 'L'), (35, 'R') };
         // The down note at 32 lasts 2 beats (8 checkpoints); it is let go after one.
         var acts = Keys(Lead, hard).Concat(Keys(Lead, new[] { (32f, 'D') }, null, 30))
-            .Append(Look(31)).Append(Look(33.9f));
+            .Append(Look(29)).Append(Look(31)).Append(Look(33.9f));
         string go = "wait 3\nclick Menu/Home/Play\nwait 1\nclick Menu/SongSelect/List/Item(Clone)/Hard\nwait 0.5\nclick Menu/SongSelect/List/Item(Clone)/Play\n" +
                     "wait 1\nclick Menu/SongDetails/Play\nwait 1\n" + Play;
         var l = Looks(Start.Run(Paths.NewData(), s, go + Timeline(acts) + "wait 8\nlook\nquit\n"));
-        Assert.Equal(3, l.Count);
-        Assert.Equal(18 * 536, Score(l[0]));
-        Assert.Equal(19 * 536 + 4 * 4 * 33, Score(l[1]));
+        Assert.Equal(4, l.Count);
+        // The hold shown while it is learnt, on its own button only.
+        Assert.Contains("Game/Board/Down/Hold [hold]\nGame/Board/Down/Hold/Pointer [hold_pointer]", l[0]);
+        Assert.DoesNotContain("Left/Hold", l[0]);
+        Assert.Equal(18 * 536, Score(l[1]));
+        Assert.Equal(19 * 536 + 4 * 4 * 33, Score(l[2]));
         // 22 notes and 4 of 8 checkpoints, combo 22: 13046 of 13574, 96.1 %: 9 coins, 5 on hard.
-        Assert.Contains("Menu/Results/Hard [label_hard]", l[2]);
-        Assert.Contains("Menu/Results/Score1 \"13046\"", l[2]);
-        Assert.Contains("Menu/Results/Coins \"You earned 5 coins\"", l[2]);
+        Assert.Contains("Menu/Results/Hard [label_hard]", l[3]);
+        Assert.Contains("Menu/Results/Score1 \"13046\"", l[3]);
+        Assert.Contains("Menu/Results/Coins \"You earned 5 coins\"", l[3]);
     }
 
     [Fact]

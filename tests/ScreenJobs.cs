@@ -102,13 +102,15 @@ public class ScreenJobs
     {
         using var s = new ServerStandIn();
         string o = Start.Run(Paths.NewData(), s, "wait 2\ngui Post Message\\n(Without Link)\ngui Post Message\\n(With Link)\ngui Post ScreenShot\ngui Follow User\n" +
-            "gui Is User Logged In?\ngui Login\ngui Is User Logged In?\ngui Logout\ngui Is User Logged In?\noffline\ngui Post Image\nwait 0.5\n" +
+            "gui Is User Logged In?\ngui Login\ngui Is User Logged In?\ngui Logout\ngui Is User Logged In?\ngui Post Image\nwait 0.5\n" +
             "key Escape down\nlook\nquit\n", "--twitter-test", "--twitter", "42,tweeter");
         Assert.Matches("Twitter: post \"This is a test message. \\(TEST MSGID: [0-9.]+\\)\"\n", o);
         Assert.Matches("Twitter: post \"Cool unity3d plugins here. \\(TEST MSGID: [0-9.]+\\)\" http://www.neatplug.com\n", o);
         Assert.Contains("Twitter: post screenshot \"ScreenShot Description\"\nTwitter: follow neatplug\n" +
-            "TwitterSNS.Instance().IsUserLoggedIn(): False\nTwitterSNS.Instance().IsUserLoggedIn(): True\nTwitterSNS.Instance().IsUserLoggedIn(): False\n" +
-            "Twitter: post image (0 bytes) \"Image description\"\nApplication.Quit", o);
+            "TwitterSNS.Instance().IsUserLoggedIn(): False\nTwitterSNS.Instance().IsUserLoggedIn(): True\nTwitterSNS.Instance().IsUserLoggedIn(): False\n", o);
+        // The image comes from the web (here the server stand-in).
+        int png = new System.Net.Http.HttpClient().GetByteArrayAsync(s.Url + "/img/neatplug-app-icon.png").GetAwaiter().GetResult().Length;
+        Assert.Contains("\nTwitter: post image (" + png + " bytes) \"Image description\"\nApplication.Quit", o);
         Assert.DoesNotContain("Cameras/Main Camera", o);
     }
 

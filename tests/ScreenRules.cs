@@ -135,6 +135,15 @@ public class ScreenRules
             im.Show();
             Assert.Equal(2, b.shown);
 
+            // AdMob shows its ad once and asks for the next one, shown the next time AdMob is picked.
+            var admob = new AdmobConnector();
+            admob.Initialize();
+            Host.Frame();
+            im.connectors["admob"] = admob;
+            for (int i = 0; i < 6; i++) { im.Show("admob"); Host.Frame(); }
+            Assert.Equal(2, Host.logs.Count(x => x == "AdMob: showing interstitial"));
+            Assert.DoesNotContain("AdMob: no interstitial loaded", Host.logs);
+
             User.adsDisabledDate = DateTime.Now.AddDays(1);
             for (int i = 0; i < 4; i++) { im.Show(); im.Show("unityads"); }
             Assert.Equal((2, 1), (b.shown, u.shown));

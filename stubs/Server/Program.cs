@@ -97,7 +97,7 @@ static class Server
             Send(ctx, 200, "application/zip", Zip(name, dir));
             return "ok zip";
         }
-        if (parts.Length == 2 && parts[1] == "picture")
+        if (parts.Length == 2 && parts[1] == "picture" || path.EndsWith(".png"))
         {
             Send(ctx, 200, "image/png", Png);
             return "ok png";

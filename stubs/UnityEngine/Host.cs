@@ -162,7 +162,7 @@ namespace UnityEngine
             if (!ok && tell) Log("Host: screen stays " + Screen.width + "x" + Screen.height + ", orientation locked", null);
         }
 
-        /// <summary>By path "Root/Child/Grandchild", active or not.</summary>
+        /// <summary>By path "Root/Child/Grandchild", active or not; "Child#2" is the second active Child.</summary>
         public static GameObject Find(string path) => Engine.FindPath(path);
 
         /// <summary>One line per object active in the hierarchy: its path, then ` "text"` of a TextMesh or

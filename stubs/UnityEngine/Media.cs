@@ -9,8 +9,8 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        /// <summary>No culling: visible while enabled and active in the hierarchy.</summary>
-        public bool isVisible => enabled && go.activeInHierarchy;
+        /// <summary>No culling: visible while enabled, once drawn since the object became active.</summary>
+        public bool isVisible => enabled && go.visible;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);

@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 #pragma warning disable SYSLIB0050
@@ -283,8 +284,7 @@ namespace UnityEngine
             if (m.enabled && !m.live && !m.dead && m.go.activeInHierarchy) { m.live = true; Call(m, "OnEnable"); }
         }
 
-        /// <summary>The object has just become active in the hierarchy: Awake/OnEnable, then OnBecameVisible
-        /// when it has a Renderer (no culling here), then its active children.</summary>
+        /// <summary>The object has just become active in the hierarchy: Awake/OnEnable, then its active children.</summary>
         internal static void Activate(GameObject go, bool children = true)
         {
             if (go.held || go.dead) return;
@@ -293,7 +293,6 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) return;
                 if (c is MonoBehaviour m) Wake(m);
             }
-            if (!go.visible && go.activeInHierarchy && go.GetComponent<Renderer>() != null) { go.visible = true; Send(go, "OnBecameVisible"); }
             if (children)
                 foreach (var ch in go.tr.children.ToArray())
                     if (ch.go.selfActive && go.activeInHierarchy) Activate(ch.go);
@@ -417,12 +416,21 @@ namespace UnityEngine
             Pass("Update");
             RunRoutines();
             Pass("LateUpdate");
+            Render();
             GUI.BeginPass();
             Pass("OnGUI");
             GUI.EndPass();
             Input.EndFrame();
             EndOfFrame();
             UI.InputField.EndFrame();
+        }
+
+        /// <summary>Rendering: OnBecameVisible to each active object with a Renderer drawn for the first time
+        /// since it became active (no culling here).</summary>
+        static void Render()
+        {
+            foreach (var go in objects.ToArray())
+                if (!go.visible && go.activeInHierarchy && go.GetComponent<Renderer>() != null) { go.visible = true; Send(go, "OnBecameVisible"); }
         }
 
         static void Pass(string name)
@@ -491,23 +499,22 @@ namespace UnityEngine
             objects.Remove(go);
         }
 
-        internal static GameObject FindPath(string path)
-        {
-            var parts = path.Split('/');
-            foreach (var g in objects)
-                if (g.tr._parent == null && g.name == parts[0])
-                {
-                    var r = Down(g, parts, 1);
-                    if (r != null) return r;
-                }
-            return null;
-        }
+        /// <summary>By path; a part written NAME#N is the N-th active object named NAME at that level (from 1).</summary>
+        internal static GameObject FindPath(string path) => Down(null, path.Split('/'), 0);
 
         static GameObject Down(GameObject g, string[] parts, int i)
         {
             if (i == parts.Length) return g;
-            foreach (var ch in g.tr.children)
-                if (ch.go.name == parts[i]) { var r = Down(ch.go, parts, i + 1); if (r != null) return r; }
+            var level = g == null ? objects.Where(o => o.tr._parent == null) : g.tr.children.Select(c => c.go);
+            string name = parts[i];
+            int hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int n))
+            {
+                name = name.Substring(0, hash);
+                level = level.Where(o => o.selfActive && o.name == name).Skip(n - 1).Take(1);
+            }
+            foreach (var o in level.ToArray())
+                if (o.name == name) { var r = Down(o, parts, i + 1); if (r != null) return r; }
             return null;
         }
 
