@@ -39,10 +39,12 @@ public class AvatarLoader : BaseClass {
 		{
 			WWW w = new WWW ("file://" + Application.persistentDataPath + "/cachedavatar.png");
 			yield return w;
-			if (string.IsNullOrEmpty(w.error) && w.texture != null)
+			// Each read of w.texture makes a new texture, so it is read once.
+			Texture2D texture = w.texture;
+			if (string.IsNullOrEmpty(w.error) && texture != null)
 			{
-				sc.sprite = Sprite.Create(w.texture, new Rect(0, 0, w.texture.width, w.texture.height), new Vector2(0.5f, 0.5f));
-				tc.localScale = new Vector3(200f/w.texture.width,200f/w.texture.height,1f)*(float)scale;
+				sc.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+				tc.localScale = new Vector3(200f/texture.width,200f/texture.height,1f)*(float)scale;
 			}
 		}
 		if (Application.internetReachability != NetworkReachability.NotReachable) {
@@ -54,12 +56,13 @@ public class AvatarLoader : BaseClass {
 			
 			WWW w = new WWW(resizeUrl);
 			yield return w;
-			if (w.isDone && string.IsNullOrEmpty(w.error) && w.texture != null) {
+			Texture2D texture = w.texture;
+			if (w.isDone && string.IsNullOrEmpty(w.error) && texture != null) {
 				// Cache the image for next time
 				if (cache)
-					File.WriteAllBytes(Application.persistentDataPath + "/cachedavatar.png",w.texture.EncodeToPNG());
-				sc.sprite = Sprite.Create(w.texture, new Rect(0, 0, w.texture.width, w.texture.height), new Vector2(0.5f, 0.5f));
-				tc.localScale = new Vector3(200f/w.texture.width,200f/w.texture.height,1f)*(float)scale;
+					File.WriteAllBytes(Application.persistentDataPath + "/cachedavatar.png",texture.EncodeToPNG());
+				sc.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+				tc.localScale = new Vector3(200f/texture.width,200f/texture.height,1f)*(float)scale;
 				yield break;
 			}
 		}

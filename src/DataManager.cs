@@ -164,7 +164,7 @@ public class DataManager : BaseClass {
 							                    if(!string.IsNullOrEmpty(result.Get<string>("audio_offset")))
 							                    {
 			
-								                    float val = float.Parse(result.Get<string>("audio_offset"));
+								                    float val = float.Parse(result.Get<string>("audio_offset"), System.Globalization.CultureInfo.InvariantCulture);
 			                                        Debug.LogError("setting sync " + val);
 			
 								                    // -1000 from the server means no value for this
@@ -180,7 +180,7 @@ public class DataManager : BaseClass {
 			                                    if(!string.IsNullOrEmpty(result.Get<string>("display_offset")))
 			                                    {
 			
-								                    float val = float.Parse(result.Get<string>("display_offset"));
+								                    float val = float.Parse(result.Get<string>("display_offset"), System.Globalization.CultureInfo.InvariantCulture);
 													Debug.LogError("setting sync " + val);
 			                                        
 			                                        if(val != -1000)
@@ -283,14 +283,18 @@ public class DataManager : BaseClass {
 
 				// The song currently loaded in Game is kept on disk so it is not removed while in
 				// use.
-				if(songs[i] == Game.instance.song)
+				if(Game.instance != null && songs[i] == Game.instance.song)
 				{
 					//the current song can't be deleted; it is kept until it is downloaded again after syncing.
 				}
 				else
 				{
 					Debug.LogWarning(Application.persistentDataPath + "/Songs/" + songs[i].internalName + " " + Directory.Exists(Application.persistentDataPath + "/Songs/" + songs[i].internalName));
-					Directory.Delete(Application.persistentDataPath + "/Songs/" + songs[i].internalName, true);
+					// A song that was listed but never downloaded has no folder to delete.
+					if(Directory.Exists(Application.persistentDataPath + "/Songs/" + songs[i].internalName))
+					{
+						Directory.Delete(Application.persistentDataPath + "/Songs/" + songs[i].internalName, true);
+					}
 					Debug.LogWarning(Application.persistentDataPath + "/Songs/" + songs[i].internalName + " " + Directory.Exists(Application.persistentDataPath + "/Songs/" + songs[i].internalName));
 					songs.RemoveAt(i);
 					// Steps back after RemoveAt so the next song, now at index i, is not skipped.
@@ -400,6 +404,7 @@ public class DataManager : BaseClass {
 						}
 						entry.Extract(tempDir);
 					}
+					zip.Dispose();
 
 					yield return 0;
 					if(Directory.Exists(Application.persistentDataPath + "/Songs/" + songs[i].internalName))
@@ -456,6 +461,7 @@ public class DataManager : BaseClass {
 				e.Extract(Application.persistentDataPath, ExtractExistingFileAction.OverwriteSilently);
 			}
 		}
+		file.Dispose();
 		if(Directory.Exists(Application.persistentDataPath + "/Songs"))
 		{
 			Directory.Delete(Application.persistentDataPath + "/Songs", true);

@@ -20,8 +20,10 @@ public class DialogWrapper : BaseClass {
   public static void Confirm(string title, string message, Action<bool> handler) {
     DialogWrapper.handler = handler;
 
-    // Hooks are removed again on the first click or cancel, so each prompt fires its handler at
-    // most once.
+    // Hooks are removed before they are added and again on the first click or cancel, so each
+    // prompt fires its handler at most once.
+    EtceteraAndroidManager.alertButtonClickedEvent -= HandlealertButtonClickedEvent;
+    EtceteraAndroidManager.alertCancelledEvent -= HandlealertCancelledEvent;
     EtceteraAndroidManager.alertButtonClickedEvent += HandlealertButtonClickedEvent;
     EtceteraAndroidManager.alertCancelledEvent += HandlealertCancelledEvent;
 

@@ -294,10 +294,12 @@ public class Game : BaseClass
 		instance = this;
 		
 		ac.Stop();
-		// The old clip is cleared first so that Update's end check does not fire before the new
-		// clip has loaded.
+		// The old clip and started are cleared first so that Update's end check does not fire
+		// before the new clip has loaded.
 		ac.time = 0;
 		ac.clip = null;
+		started = false;
+		hasLostLife = false;
 		score = 0;
 		combo = comboMax = 0;
 

@@ -165,7 +165,7 @@ public class MyButton : BaseClass {
 	void OnMouseDown() {
 		startPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		
-		if(onDown) {
+		if(onDown && isEnabled) {
 			for(int i = 0; i < actions.Length; i++) {
 				bool b = false;
 				
@@ -258,7 +258,7 @@ public class MyButton : BaseClass {
 	
 	void Update() {
 		for(int i = 0; i < states.Length; i++) {
-			states[i].target.tc.localScale = Vector3.Lerp(states[i].target.tc.localScale, over ? states[i].overSize : Vector3.one, Time.deltaTime * 10 / Time.timeScale);
+			states[i].target.tc.localScale = Vector3.Lerp(states[i].target.tc.localScale, over ? states[i].overSize : Vector3.one, Time.unscaledDeltaTime * 10);
 		}
 		
 		if(!Input.GetMouseButton(0) && !Application.isEditor) {

@@ -142,6 +142,7 @@ public class Results : MenuScreen {
 			
 		}
 		
+		coins = 0;
 		if (percent >= 98) {
 			
 			coins = 10;
@@ -378,7 +379,7 @@ public class Results : MenuScreen {
 		// This sets got when the score's two leading digits are a nonzero digit followed by 0;
 		// e.g. 4072 reduces to 40 and matches, while 4172 reduces to 41 and does not.
 		int temp = Game.instance.score; bool got = false;
-		while (temp > 10) {
+		while (temp >= 10) {
 			if (temp/10 < 10 && temp%10 == 0) {
 				got = true;
 				break;
@@ -389,8 +390,9 @@ public class Results : MenuScreen {
 		if (got) Achieve("ACHIEVEMENT_ID_NEED_A");
 		
 		percentage.val = (int) Mathf.Floor(percent);
-		// The decimals are the fractional part scaled to 0 to 100; e.g. 87.456 shows as 87 and 46.
-		percentageDecimals.val = (int) Mathf.Round((percent - Mathf.Floor(percent)) * 100);
+		// The decimals are the fractional part scaled to 0 to 99 and cut like the whole part; e.g.
+		// 87.456 shows as 87 and 45.
+		percentageDecimals.val = (int) Mathf.Floor((percent - Mathf.Floor(percent)) * 100);
 		
 		progress.value = percent/100;
 		

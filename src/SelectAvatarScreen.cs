@@ -71,10 +71,11 @@ public class SelectAvatarScreen : MenuScreen {
 		
 		yield return www;
 		
-		// When the download yields no texture, the item keeps the blank sprites.
-		if (www.texture != null) {
+		// When the download fails or yields no texture, the item keeps the blank sprites.
+		Texture2D texture = www.texture;
+		if (string.IsNullOrEmpty(www.error) && texture != null) {
 			
-			Sprite sp = item.GetComponent<MyButton>().normalState = item.GetComponent<MyButton>().overState = item.sc.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+			Sprite sp = item.GetComponent<MyButton>().normalState = item.GetComponent<MyButton>().overState = item.sc.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 			
 		}
 		

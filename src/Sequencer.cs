@@ -67,9 +67,9 @@ public class Sequencer
 
 			string[] parts = lines[i].Split(',');
 
-			float beat = (float)decimal.Parse(parts[0]);
+			float beat = (float)decimal.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture);
 			string id = parts[1];
-			float extra = float.Parse(parts[2]);
+			float extra = float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture);
 
 			float time = CalculateTime(beat);
 

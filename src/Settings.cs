@@ -57,7 +57,7 @@ public class Settings {
 				_sound = value;
 				ObscuredPrefs.SetFloat("sound", _sound);
 			}
-			MusicManager.instance.SetVolume(value);
+			MusicManager.instance.SetVolume(music);
 			SfxManager.instance.SetVolume(value);
 		}
 	}
@@ -71,6 +71,7 @@ public class Settings {
 				_music = value;
 				ObscuredPrefs.SetFloat("music", _music);
 			}
+			MusicManager.instance.SetVolume(value);
 		}
 	}
 	

@@ -189,7 +189,7 @@ public class Song
 							string[] date = parts[1].Split('/');
 							this.date = new DateTime(int.Parse(date[2]), int.Parse(date[0]), int.Parse(date[1]), 0, 0, 0);
 							break;
-						case "offset": offset = (float)(double.Parse(parts[1])); break;
+						case "offset": offset = (float)(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); break;
 						case "autodownload": break; // do nothing
 						default: Debug.LogWarning(parts[0] + " not implemented (" + (parts.Length > 1 ? parts[1] : string.Empty) + ")"); break;
 					}

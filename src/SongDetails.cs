@@ -168,7 +168,8 @@ public class SongDetails : MenuScreen {
     
     private void CheckButtons() {
         // Falls back to the easy layout when no song is available. The button for the current
-        // difficulty is disabled and the other is enabled.
+        // difficulty stays enabled and the other is disabled; taps reach both, as a disabled
+        // script still gets mouse events.
         if(MenuManager.instance == null || MenuManager.instance.game == null || MenuManager.instance.game.song == null || MenuManager.instance.game.song.selectedDifficulty == Song.Difficulty.EASY) {
             btnEasy.enabled = true;
             btnHard.enabled = false;

@@ -82,7 +82,7 @@ public class User {
 		country = ObscuredPrefs.GetString("country", "us");
 		totalPoints = ObscuredPrefs.GetInt("total_points", 0);
 		adsDisabledPermanently = ObscuredPrefs.GetInt("ads_disabled_permanently", 0) == 1;
-		string[] ach = ObscuredPrefs.GetString("achievements", string.Empty).Split(new char[] {','});
+		string[] ach = ObscuredPrefs.GetString("achievements", string.Empty).Split(new char[] {','}, System.StringSplitOptions.RemoveEmptyEntries);
 		for(int i = 0; i < ach.Length; i ++) {
 			achievements.Add(ach[i]);
 		}

@@ -88,8 +88,12 @@ public class MenuJobs
         using var s = new SongServer();
         s.Song("Night Drive", "title=Night Drive\neasy=1\nhard=3", "h1");
         s.Song("Old Song", "title=Old Song\ncoins=20", "h2");
-        string data = Paths.NewData(), nd = Path.Combine(data, "Songs", "Night Drive");
-        string[] rows = Rows(Looks(s.Run(data, ToList + "look\nquit\n"))[0]);
+        string data = Paths.NewData(), nd = Path.Combine(data, "Songs", "Night Drive"), lang = Environment.GetEnvironmentVariable("LC_ALL");
+        // On a phone whose language writes decimal commas, the server's offsets still read with their decimal points.
+        Environment.SetEnvironmentVariable("LC_ALL", "de_DE.UTF-8");
+        string[] rows;
+        try { rows = Rows(Looks(s.Run(data, ToList + "look\nquit\n"))[0]); }
+        finally { Environment.SetEnvironmentVariable("LC_ALL", lang); }
         Assert.Equal(new[] { "NIGHT DRIVE", "OLD SONG" }, rows.Select(Title));
         Assert.Contains(Row + "/Lock [button_lock]", rows[1]);
         Assert.True(File.Exists(Path.Combine(nd, "Night Drive - Easy.ditto")));

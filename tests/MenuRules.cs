@@ -51,6 +51,12 @@ public class MenuRules
             changed.downloaded = true;
             dm.UpdateData(reply);
             Assert.True(changed.downloaded);
+
+            // Away from a round (no Game), dropped songs go too, and one never downloaded has no folder to delete.
+            Game.instance = null;
+            dm.UpdateData(Catalogue(("Kept", "h", false, "Kept Title", "lic")));
+            Assert.Equal(new[] { "Kept" }, dm.songs.Select(s => s.internalName));
+            Assert.Equal(new[] { "Kept" }, Directory.GetDirectories(Path.Combine(data, "Songs")).Select(Path.GetFileName));
         }
         finally
         {

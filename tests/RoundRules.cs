@@ -22,6 +22,9 @@ public class RoundRules
     {
         string data = Paths.NewData();
         Host.Setup(data, "", "");
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        // The chart's dots read as decimal points on a phone whose language writes decimal commas.
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         try
         {
             // Learn 4-8 at 120 bpm (left tap, down held a beat); 8-12 has no notes (a Wait) at 60 bpm, so its Do
@@ -45,7 +48,7 @@ public class RoundRules
                 "Learn 16 12 1 Do20", "LearnUp 17 12.25 0.0625 ", "LearnUpDone 17.25 12.3125 0 ", "Do 20 13 1 ", "DoUp 21 13.25 0.0625 ", "DoUpDone 21.25 13.3125 0 " }, got);
             Assert.Equal(new[] { 6f, 10f, 18f }, beats.Select(b => (float)Math.Round(b, 3)));
         }
-        finally { Host.TearDown(); }
+        finally { Host.TearDown(); System.Globalization.CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]

@@ -142,7 +142,7 @@ public class ScreenJobs
     {
         InProcess.LoadScene(true);
         bool anims = Settings.anims;
-        float sound = Settings.sound;
+        float sound = Settings.sound, music = Settings.music;
         try
         {
             // The overlay's sorting layer set once it is shown, the Facebook iOS loader handing on its component.
@@ -164,13 +164,14 @@ public class ScreenJobs
             Host.Run(1);
             Assert.Equal(x + 0.1f, circle.localScale.x, 3);
 
-            // Sound volume follows the settings slider into the music and effects.
+            // The sound slider sets the effects' volume and the music slider the music's.
             MenuManager.instance.ShowScreen("Settings");
             Host.Run(0.1f);
             Host.Drag(Host.Find("Menu/Settings/Sound/Knob"), -350, 0);
+            Host.Drag(Host.Find("Menu/Settings/Music/Knob"), -700, 0);
             Host.Frame();
-            Assert.Equal(0.5f, Settings.sound, 2);
-            Assert.All(MusicManager.instance.lookup.Values, a => Assert.Equal(Settings.sound, a.volume));
+            Assert.Equal((0.5f, 0f), (MathF.Round(Settings.sound, 2), MathF.Round(Settings.music, 2)));
+            Assert.All(MusicManager.instance.lookup.Values, a => Assert.Equal(Settings.music, a.volume));
             Assert.All(SfxManager.instance.lookup.Values, a => Assert.Equal(Settings.sound * 0.9f, a.volume, 4));
 
             // The IMGUI text field takes typed text and holds the focus for that frame.
@@ -213,6 +214,7 @@ public class ScreenJobs
         {
             Settings.anims = anims;
             Settings.sound = sound;
+            Settings.music = music;
             Host.TearDown();
         }
     }
