@@ -57,7 +57,6 @@ public class Settings {
 				_sound = value;
 				ObscuredPrefs.SetFloat("sound", _sound);
 			}
-			MusicManager.instance.SetVolume(music);
 			SfxManager.instance.SetVolume(value);
 		}
 	}

@@ -34,6 +34,7 @@ public class SfxManager : BaseClass {
 	
 	void Start () {
 		Settings.sound = Settings.sound;
+		Settings.music = Settings.music;
 	}
 
 
