@@ -57,9 +57,9 @@ public class CameraSizer : BaseClass {
 	{
 		// In edit mode testSize stands in for the screen so the gizmos preview a layout; portrait
 		// means width is strictly less than height, so a square screen uses the landscape limits.
-		Vector2 porGame = Application.isPlaying? new Vector2(Screen.width, Screen.height) : testSize;
+		Vector2 screenSize = Application.isPlaying? new Vector2(Screen.width, Screen.height) : testSize;
 
-		if(porGame.x < porGame.y)
+		if(screenSize.x < screenSize.y)
 		{
 			return FindSize(minSizePortrait, maxSizePortrait);
 		}
@@ -74,25 +74,25 @@ public class CameraSizer : BaseClass {
 	/// </summary>
 	Vector2 FindSize(Vector2 min, Vector2 max)
 	{
-		Vector2 porGame = Application.isPlaying? new Vector2(Screen.width, Screen.height) : testSize;
+		Vector2 screenSize = Application.isPlaying? new Vector2(Screen.width, Screen.height) : testSize;
 
 		// Example: a 640x960 screen with min 320x480 gives 320x480; if that width were below
 		// min.x, height is rescaled from min.x instead.
-		Vector2 smallSize = new Vector2(porGame.x * (min.y / porGame.y), min.y);
+		Vector2 smallSize = new Vector2(screenSize.x * (min.y / screenSize.y), min.y);
 		if(smallSize.x < min.x)
 		{
-			smallSize = new Vector2(min.x, porGame.y * (min.x / porGame.x));
+			smallSize = new Vector2(min.x, screenSize.y * (min.x / screenSize.x));
 		}
 
 		Vector2 size = smallSize;
 
-		if(size.y < porGame.y)
+		if(size.y < screenSize.y)
 		{
 			float scale = 1;
 			while(true)
 			{
-				size.x = porGame.x * scale;
-				size.y = porGame.y * scale;
+				size.x = screenSize.x * scale;
+				size.y = screenSize.y * scale;
 				
 				// Halving until under max; if a halving drops below min the pixel-exact size
 				// cannot fit, so the aspect-fitted smallSize is used.
@@ -111,13 +111,13 @@ public class CameraSizer : BaseClass {
 				}
 			}
 		}
-		else if(size.y > porGame.y)
+		else if(size.y > screenSize.y)
 		{
 			float scale = 1;
 			while(true)
 			{
-				size.x = porGame.x * scale;
-				size.y = porGame.y * scale;
+				size.x = screenSize.x * scale;
+				size.y = screenSize.y * scale;
 				
 				// Doubling until it covers min; overshooting max falls back to smallSize the same
 				// way.

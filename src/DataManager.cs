@@ -110,10 +110,10 @@ public class DataManager : BaseClass {
 
 		// Every line must parse; a blank line or a repeated id throws here, as Dictionary.Add
 		// rejects duplicates.
-		string[] aData = awardData.Replace("\r", string.Empty).Split('\n');
-		for(int i=0; i < aData.Length; i++)
+		string[] awardLines = awardData.Replace("\r", string.Empty).Split('\n');
+		for(int i=0; i < awardLines.Length; i++)
 		{
-			AwardData data = new AwardData(aData[i]);
+			AwardData data = new AwardData(awardLines[i]);
 			awardLookup.Add(data.id, data);
 
 			if(!awardCategories.ContainsKey(data.category))
@@ -140,21 +140,21 @@ public class DataManager : BaseClass {
 
 		StartCoroutine(GetSongs());
 
-		string p = "ios";
-		string m = SystemInfo.deviceModel;
+		string platform = "ios";
+		string device = SystemInfo.deviceModel;
 
-		p = "android";
+		platform = "android";
 		AndroidJavaClass clazz = new AndroidJavaClass("android.os.Build");
-		m = clazz.GetStatic<string>("MANUFACTURER") + " " + clazz.GetStatic<string>("MODEL");
+		device = clazz.GetStatic<string>("MANUFACTURER") + " " + clazz.GetStatic<string>("MODEL");
 		if(Application.isEditor)
 		{
-			p = "editor";
+			platform = "editor";
 		}
 
 		Settings.audioOffsetDefault = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetFloat("default_audio_offset", Settings.audioOffsetDefault);
 		Settings.displayOffsetDefault = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetFloat("default_display_offset", Settings.displayOffsetDefault);
 
-			Http.Request("https://data.rhythmsync.example/interface/?action=get_sync&platform="+p+"&device="+WWW.EscapeURL(m),
+			Http.Request("https://data.rhythmsync.example/interface/?action=get_sync&platform="+platform+"&device="+WWW.EscapeURL(device),
 			             delegate(Dictionary<string, object> result, string[] errors) {
 			                                    if(result == null)
 							                    {
@@ -482,17 +482,17 @@ public class DataManager : BaseClass {
 	
 	void ReadFiles()
 	{
-		DirectoryInfo dats = new DirectoryInfo(Application.persistentDataPath + "/Songs");
-		DirectoryInfo[] folders = dats.GetDirectories();
+		DirectoryInfo songsFolder = new DirectoryInfo(Application.persistentDataPath + "/Songs");
+		DirectoryInfo[] folders = songsFolder.GetDirectories();
 		songs = new List<Song>();
 		for(int i=0; i < folders.Length; i++)
 		{
 			
 			// Each song folder must hold hash.txt whose first line is its hash; a missing file
 			// throws and stops loading the library.
-			string h = File.ReadAllLines(folders[i].FullName + "/hash.txt")[0];
+			string hash = File.ReadAllLines(folders[i].FullName + "/hash.txt")[0];
 
-			songs.Add(new Song(folders[i].Name, folders[i].Name, h, true));
+			songs.Add(new Song(folders[i].Name, folders[i].Name, hash, true));
 		}
 	}
 

@@ -73,9 +73,9 @@ public class EncryptedPlayerPrefs {
 			return false;
 		}
 		
-		string realCheckssum = PlayerPrefs.GetString(key+"_checksum");
+		string realChecksum = PlayerPrefs.GetString(key+"_checksum");
 		
-		return realCheckssum == checkSum;
+		return realChecksum == checkSum;
 	}
 	
 	public static void SetInt(string key, int value)

@@ -6,16 +6,15 @@ public class Encryption {
 	/// it.
 	/// </summary>
 	private static string Xor(string s) {
-		string q = "XOR_KEY_PLACEHOLDER";
-		string i = s;
+		string key = "XOR_KEY_PLACEHOLDER";
 		string enc = string.Empty;
-		for (int j = 0; j < i.Length; )
+		for (int j = 0; j < s.Length; )
 		{
 			// The inner loop walks the key while the outer loop restarts it until the whole string
 			// is covered.
-			for (int k = 0; k < q.Length && j < i.Length; k++, j++)
+			for (int k = 0; k < key.Length && j < s.Length; k++, j++)
 			{
-				enc += (char)(i[j] ^ (int)q[k]);
+				enc += (char)(s[j] ^ key[k]);
 			}
 		}
 		return enc;

@@ -69,7 +69,7 @@ public class GameServicesWrapper {
 		PlayGameServices.authenticate();
 	}
 
-	static void OnAchivmentsLoaded()
+	static void OnAchievementsLoaded()
 	{
 
 	}

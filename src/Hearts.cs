@@ -4,18 +4,18 @@ public class Hearts : BaseClass
 
 	public UnityEngine.Sprite spriteOn, spriteOff;
 
-	public void SetHearts(int a)
+	public void SetHearts(int count)
 	{
-		for (int b = 0; b < hearts.Length; b ++)
+		for (int i = 0; i < hearts.Length; i ++)
 		{
-			// Heart b is drawn as on when b < a, so a = 0 turns every heart off.
-			if (b <= a - 1)
+			// Heart i is drawn as on when i < count, so a count of 0 turns every heart off.
+			if (i <= count - 1)
 			{
-				hearts[b].sc.sprite = spriteOn;
+				hearts[i].sc.sprite = spriteOn;
 			}
 			else
 			{
-				hearts[b].sc.sprite = spriteOff;
+				hearts[i].sc.sprite = spriteOff;
 			}
 		}
 	}

@@ -65,7 +65,7 @@ public class Http : BaseClass
 		if (requiresSession && string.IsNullOrEmpty(User.session))
 		{
 			bool nosession = true;
-			Http.Request(Settings.server + "?action=start_session", new Http.HttpHandler(delegate(Dictionary<string, object> result, string[] errors)
+			Http.Request(Settings.server + "?action=start_session", delegate(Dictionary<string, object> result, string[] errors)
             {
                 nosession = false;
                 if (result != null)
@@ -78,7 +78,7 @@ public class Http : BaseClass
                     // the request fails at once.
                     tries = 0;
                 }
-            }), 3, false, true, false);
+            }, 3, false, true, false);
 			
 			while (nosession)
             {
@@ -221,7 +221,7 @@ public class Http : BaseClass
             queue.Add(string_queue[i]);
         }
 
-        bool processing;
+        bool resending;
         while (true)
         {
             while (Game.instance != null && Game.instance.started)
@@ -235,7 +235,7 @@ public class Http : BaseClass
 
             if (queue.Count > 0)
             {
-                processing = true;
+                resending = true;
                 Dictionary<string, string> post = null;
                 string[] lines = Encryption.Decrypt(queue[0]).Split(new char[] { '\n' });
                 if (lines.Length > 1)
@@ -252,8 +252,8 @@ public class Http : BaseClass
                         post.Add(lines[i], lines[i + 1]);
                     }
                 }
-                Request(lines[0], post, new HttpHandler(delegate(Dictionary<string, object> result, string[] errors) {
-                    processing = false;
+                Request(lines[0], post, delegate(Dictionary<string, object> result, string[] errors) {
+                    resending = false;
                     // On a connection error the entry moves to the back of the queue so it is
                     // tried again later; any other outcome drops it.
                     if (errors != null && errors.Length > 0 && errors[0] == "connection_error") {
@@ -266,7 +266,7 @@ public class Http : BaseClass
                     // Once the queue is empty the session is refreshed.
                     if (queue.Count == 0)
                     {
-                        Request(Settings.server + "?action=update_session&session_id=" + User.session, new HttpHandler(delegate(Dictionary<string, object> r, string[] e) {
+                        Request(Settings.server + "?action=update_session&session_id=" + User.session, delegate(Dictionary<string, object> r, string[] e) {
                             if (r != null)
                             {
                                 User.Update(r);
@@ -276,11 +276,11 @@ public class Http : BaseClass
                                 Debug.LogWarning("could not update session");
                             }
                             
-                        }), 1, false);
+                        }, 1, false);
                         
                     }
-                }), 1, false);
-                while (processing)
+                }, 1, false);
+                while (resending)
                 {
                     yield return null;
                 }

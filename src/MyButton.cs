@@ -167,27 +167,27 @@ public class MyButton : BaseClass {
 		
 		if(onDown && isEnabled) {
 			for(int i = 0; i < actions.Length; i++) {
-				bool b = false;
+				bool onPlatform = false;
 				
 				if(actions[i].ios) {
 			#if UNITY_IPHONE		
-					b = true;
+					onPlatform = true;
 			#endif
 				}
 				
 				if(actions[i].android) {
 			#if UNITY_ANDROID
-					b = true;
+					onPlatform = true;
 			#endif
 				}
 				
 				if(actions[i].web) {
 			#if UNITY_WEBPLAYER
-					b = true;
+					onPlatform = true;
 			#endif
 				}
 				
-				if(b) {
+				if(onPlatform) {
 					if(buttonHandler != null) {
 						if(buttonHandler.Handle(actions[i])) {
 							continue;
@@ -291,27 +291,27 @@ public class MyButton : BaseClass {
 		over = false;
 		
 		for(int i = 0; i < actions.Length; i++) {
-			bool b = false;
+			bool onPlatform = false;
 			
 			if(actions[i].ios) {
 		#if UNITY_IPHONE
-				b = true;
+				onPlatform = true;
 		#endif
 			}
 			
 			if(actions[i].android) {
 		#if UNITY_ANDROID
-				b = true;
+				onPlatform = true;
 		#endif
 			}
 			
 			if(actions[i].web) {
 		#if UNITY_WEBPLAYER
-				b = true;
+				onPlatform = true;
 		#endif
 			}
 			
-			if(b) {
+			if(onPlatform) {
 				if(buttonHandler != null) {
 					if(buttonHandler.Handle(actions[i])) {
 						continue;

@@ -8,7 +8,7 @@ public class Sequencer
 	//// Public
 	////
 
-	// Conveniece properties
+	// Convenience properties
 	public float bpm;
 	public float bpmDisplay;
 
@@ -80,88 +80,88 @@ public class Sequencer
 			}
 			else
 			{
-				TimedEvent.Type? tmp = null;
+				TimedEvent.Type? type = null;
 
 				if(id == "On")
 				{
 					if(extra == 61)
 					{
-						tmp = TimedEvent.Type.Learn;
+						type = TimedEvent.Type.Learn;
 					}
 					else if(extra == 65)
 					{
-						tmp = TimedEvent.Type.LearnDown;
+						type = TimedEvent.Type.LearnDown;
 					}
 					else if(extra == 67)
 					{
-						tmp = TimedEvent.Type.LearnLeft;
+						type = TimedEvent.Type.LearnLeft;
 					}
 					else if(extra == 69)
 					{
-						tmp = TimedEvent.Type.LearnRight;
+						type = TimedEvent.Type.LearnRight;
 					}
 					else if(extra == 71)
 					{
-						tmp = TimedEvent.Type.LearnUp;
+						type = TimedEvent.Type.LearnUp;
 					}
 					else if(extra == 72)
 					{
-						tmp = TimedEvent.Type.TutorialHowToPlay;
+						type = TimedEvent.Type.TutorialHowToPlay;
 					}
 					else if(extra == 74)
 					{
-						tmp = TimedEvent.Type.TutorialText1;
+						type = TimedEvent.Type.TutorialText1;
 					}
 					else if(extra == 76)
 					{
-						tmp = TimedEvent.Type.TutorialText2;
+						type = TimedEvent.Type.TutorialText2;
 					}
 					else if(extra == 77)
 					{
-						tmp = TimedEvent.Type.TutorialText3;
+						type = TimedEvent.Type.TutorialText3;
 					}
 					else if(extra == 79)
 					{
-						tmp = TimedEvent.Type.TutorialTextWatch;
+						type = TimedEvent.Type.TutorialTextWatch;
 					}
 					else if(extra == 81)
 					{
-						tmp = TimedEvent.Type.TutorialTextRepeat;
+						type = TimedEvent.Type.TutorialTextRepeat;
 					}
 					else if(extra == 83)
 					{
-						tmp = TimedEvent.Type.TutorialTextReady;
+						type = TimedEvent.Type.TutorialTextReady;
 					}
 				}
 				else if(id == "Off")
 				{
 					if(extra == 65)
 					{
-						tmp = TimedEvent.Type.LearnDownDone;
+						type = TimedEvent.Type.LearnDownDone;
 					}
 					else if(extra == 67)
 					{
-						tmp = TimedEvent.Type.LearnLeftDone;
+						type = TimedEvent.Type.LearnLeftDone;
 					}
 					else if(extra == 69)
 					{
-						tmp = TimedEvent.Type.LearnRightDone;
+						type = TimedEvent.Type.LearnRightDone;
 					}
 					else if(extra == 71)
 					{
-						tmp = TimedEvent.Type.LearnUpDone;
+						type = TimedEvent.Type.LearnUpDone;
 					}
 					else if(extra == 79)
 					{
-						tmp = TimedEvent.Type.TutorialTextWatchOff;
+						type = TimedEvent.Type.TutorialTextWatchOff;
 					}
 					else if(extra == 81)
 					{
-						tmp = TimedEvent.Type.TutorialTextRepeatOff;
+						type = TimedEvent.Type.TutorialTextRepeatOff;
 					}
 					else if(extra == 83)
 					{
-						tmp = TimedEvent.Type.TutorialTextReadyOff;
+						type = TimedEvent.Type.TutorialTextReadyOff;
 					}
 
 					for(int j = events.Count - 1; j >= 0; j--)
@@ -183,11 +183,11 @@ public class Sequencer
 					Debug.Log(id);
 				}
 
-				if(tmp != null)
+				if(type != null)
 				{
 					events.Add(new TimedEvent(time,
 											  beat,
-											  (TimedEvent.Type)tmp,
+											  (TimedEvent.Type)type,
 											  extra));
 				}
 			}

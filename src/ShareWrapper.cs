@@ -90,11 +90,11 @@ public class ShareWrapper : BaseClass {
         jobject.Call<AndroidJavaObject>("putExtra", jclass.GetStatic<string>("EXTRA_TEXT"), text);
         jobject.Call<AndroidJavaObject> ("putExtra", jclass.GetStatic<string>("EXTRA_STREAM"), uriObject);
         
-        AndroidJavaClass jcunpc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject androidJO = jcunpc.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
         
         // Started from UnityPlayer.currentActivity.
-        androidJO.Call ("startActivity", jobject);
+        currentActivity.Call ("startActivity", jobject);
 		
 		GameServicesWrapper.ReportAchievement ("ACHIEVEMENT_SOCIAL_MEDIA_ROOKIE_ID", 0f);
 		
