@@ -51,12 +51,12 @@ public class Combo : BaseClass {
             // Hides at once, overriding the 1.6 set above.
             if (val == 0) {
                 visible = 0;
-                a = 0;
+                alpha = 0;
             }
             // Clamped: 0 gives 0.8, 9 gives 0.88, and 45 or more gives 1.2. Update then eases the
             // scale to 80% of this.
             toSize = Mathf.Lerp(0.8f, 1.2f, (float)val / 45);
-            tc.localScale = Vector3.one * toSize * 1;
+            tc.localScale = Vector3.one * toSize;
         }
     }
 
@@ -98,18 +98,18 @@ public class Combo : BaseClass {
         lbl.sc.color = new Color(1, 1, 1, 0);
     }
 
-    float a = 0;
+    float alpha = 0;
 
     void Update() {
         if (visible <= 0) {
-            a = Mathf.Lerp(a, 0, Time.deltaTime * 5);
+            alpha = Mathf.Lerp(alpha, 0, Time.deltaTime * 5);
         } else {
             visible -= Time.deltaTime;
-            a = Mathf.Lerp(a, 1, Time.deltaTime * 5);
+            alpha = Mathf.Lerp(alpha, 1, Time.deltaTime * 5);
         }
         tc.localScale = Vector3.Lerp(tc.localScale, Vector3.one * toSize * 0.8f, Time.deltaTime * 10);
-        combo.sc.color = new Color(1, 1, 1, a);
-        num.color = new Color(1, 1, 1, a);
+        combo.sc.color = new Color(1, 1, 1, alpha);
+        num.color = new Color(1, 1, 1, alpha);
 
         if (labelVisible <= 0) {
 

@@ -309,7 +309,7 @@ public class ControllerButton : BaseClass
 
 		// Tiers 0 to 7 follow the thresholds above, with bounds exclusive: 0.036 s is tier 1.
 		int tier = 0;
-		if(timing < 0.036f)
+		if(timing < Settings.noteWindowMin)
 		{
 			tier = 0;
 		}
@@ -333,7 +333,7 @@ public class ControllerButton : BaseClass
 		{
 			tier = 5;
 		}
-        else if (timing < 0.35f)
+        else if (timing < Settings.noteWindowMax)
         {
 			tier = 6;
 		}

@@ -699,7 +699,7 @@ public class Game : BaseClass
 					if (learning)
 					{
 						indicator1.gc.SetActive(true);
-                        indicator1.tc.localPosition = new Vector3((t * 1) * 12 - 6, indicator1.tc.localPosition.y, indicator1.tc.localPosition.z);
+                        indicator1.tc.localPosition = new Vector3(t * 12 - 6, indicator1.tc.localPosition.y, indicator1.tc.localPosition.z);
 
 						// In the last 2 beats before a Do section, the second indicator starts
 						// filling ahead of it.
@@ -710,7 +710,7 @@ public class Game : BaseClass
 							
 							float t2 = (sequencer.currentBeat - progressBeatEnd + 2) / (next.lengthBeats + 2);
 							if (t2 > 1) t2 = 1;
-                            indicator2.tc.localPosition = new Vector3((t2 * 1) * 12 - 6, indicator2.tc.localPosition.y, indicator2.tc.localPosition.z);
+                            indicator2.tc.localPosition = new Vector3(t2 * 12 - 6, indicator2.tc.localPosition.y, indicator2.tc.localPosition.z);
 
 						}
 						else
@@ -721,7 +721,7 @@ public class Game : BaseClass
 					else
 					{
 						indicator2.gc.SetActive(true);
-                        indicator2.tc.localPosition = new Vector3((t * 1) * 12 - 6, indicator2.tc.localPosition.y, indicator2.tc.localPosition.z);
+                        indicator2.tc.localPosition = new Vector3(t * 12 - 6, indicator2.tc.localPosition.y, indicator2.tc.localPosition.z);
 
 						if (nextEvent != null && nextEvent.type == TimedEvent.Type.Learn && sequencer.currentBeat >= progressBeatEnd - 2)
 						{
@@ -739,7 +739,7 @@ public class Game : BaseClass
 
 							float t2 = (sequencer.currentBeat - progressBeatEnd + 2) / (next.lengthBeats + 2);
 							if (t2 > 1) t2 = 1;
-                            indicator1.tc.localPosition = new Vector3((t2 * 1) * 12 - 6, indicator1.tc.localPosition.y, indicator1.tc.localPosition.z);
+                            indicator1.tc.localPosition = new Vector3(t2 * 12 - 6, indicator1.tc.localPosition.y, indicator1.tc.localPosition.z);
 
 						}
 						else
@@ -751,7 +751,7 @@ public class Game : BaseClass
 				}
 				else if (waiting)
 				{
-                    indicator1.tc.localPosition = new Vector3((t * 1) * 12 - 6, indicator1.tc.localPosition.y, indicator1.tc.localPosition.z);
+                    indicator1.tc.localPosition = new Vector3(t * 12 - 6, indicator1.tc.localPosition.y, indicator1.tc.localPosition.z);
 					indicator1.gc.SetActive(true);
 					
 					if (nextEvent != null && nextEvent.type == TimedEvent.Type.Do && sequencer.currentBeat >= progressBeatEnd - 2)
@@ -762,7 +762,7 @@ public class Game : BaseClass
 						float t2 = (sequencer.currentBeat - progressBeatEnd + 2) / (next.lengthBeats + 2);
 						if (t2 > 1) t2 = 1;
 						
-                        indicator2.tc.localPosition = new Vector3((t2 * 1) * 12 - 6, indicator2.tc.localPosition.y, indicator2.tc.localPosition.z);
+                        indicator2.tc.localPosition = new Vector3(t2 * 12 - 6, indicator2.tc.localPosition.y, indicator2.tc.localPosition.z);
 
                         
 					}
@@ -783,7 +783,7 @@ public class Game : BaseClass
 						float t2 = (sequencer.currentBeat - progressBeatEnd + 2) / (next.lengthBeats + 2);
 						if (t2 > 1) t2 = 1;
 
-                        indicator1.tc.localPosition = new Vector3((t2 * 1) * 12 - 6, indicator1.tc.localPosition.y, indicator1.tc.localPosition.z);
+                        indicator1.tc.localPosition = new Vector3(t2 * 12 - 6, indicator1.tc.localPosition.y, indicator1.tc.localPosition.z);
 
                     }
 					else

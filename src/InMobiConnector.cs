@@ -37,12 +37,12 @@ public class InMobiConnector : IConnector
             failed = true;
             loaded = false;
         };
-        InmobiAdAgent.OnDismissScreenInterstitial += new InmobiAdAgent.OnDismissScreenInterstitial_Delegate(delegate()
+        InmobiAdAgent.OnDismissScreenInterstitial += delegate()
         {
             loaded = false;
             failed = false;
             InmobiAd.Instance().LoadInterstitialAd(true);
-        });
+        };
     }
 
     public void Show()

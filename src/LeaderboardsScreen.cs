@@ -24,7 +24,6 @@ public class LeaderboardsScreen : MenuScreen {
 
 	public override void Show() {
 		base.Show();
-    int show = template.tc.parent.childCount;
 		template.gc.SetActive(false);
     if (items.Count > 0) {
       for(int i = 0; i < 50; i++) {
@@ -60,7 +59,6 @@ public class LeaderboardsScreen : MenuScreen {
 	}
 
   public void ShowScores() {
-    int show = template.tc.parent.childCount;
     // Rows past the current score count are hidden so stale entries from an earlier load vanish.
     for(int i = scores.Count; i < items.Count; i++) {
       items[i].gc.SetActive(false);

@@ -37,10 +37,7 @@ public class SelectAvatarScreen : MenuScreen {
 			
 			StartCoroutine(LoadAvatar("http://graph.facebook.com/" + User.fbId + "/picture?type=square&width=200&height=200", item));
 			
-			float xOffSet = 0;
-			float yOffSet = 0;
-			
-			item.tc.localPosition = new Vector3(-4.5f + xOffSet, -2.5f - yOffSet);
+			item.tc.localPosition = new Vector3(-4.5f, -2.5f);
 			
 		}
 		
@@ -75,7 +72,7 @@ public class SelectAvatarScreen : MenuScreen {
 		Texture2D texture = www.texture;
 		if (string.IsNullOrEmpty(www.error) && texture != null) {
 			
-			Sprite sp = item.GetComponent<MyButton>().normalState = item.GetComponent<MyButton>().overState = item.sc.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+			item.GetComponent<MyButton>().normalState = item.GetComponent<MyButton>().overState = item.sc.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 			
 		}
 		

@@ -67,7 +67,7 @@ public class SongSelectScreen : MenuScreen {
         items[i].Stopped();
     }
     song.GetAudioClip(c => {
-      ac.clip = c as AudioClip;
+      ac.clip = c;
       ac.Play();
     });
   }

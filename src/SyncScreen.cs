@@ -66,10 +66,9 @@ public class SyncScreen : MenuScreen {
       }
     }
     song = DataManager.instance.songs[n];
-    song.GetAudioClip(c => {
+    song.GetAudioClip(clip => {
       on = false;
       cnt = 0;
-      AudioClip clip = c as AudioClip;
       // A zero-length clip closes the screen and returns to the previous menu instead of starting.
       if(clip.length == 0f) {
         gameObject.SetActive(false);

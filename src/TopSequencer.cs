@@ -193,9 +193,9 @@ public class TopSequencer:BaseClass {
 	void Update() {
 		float a = 1f;
 		if (Screen.width > Screen.height) {
-			if ((float)Screen.width / (float)Screen.height <= 1.4f)
+			if ((float)Screen.width / Screen.height <= 1.4f)
 				a = 0.75f;
-			else if ((float)Screen.width / (float)Screen.height <= 1.5f)
+			else if ((float)Screen.width / Screen.height <= 1.5f)
 				a = 0.85f;
 		}
 		prnt.localScale = Vector3.one * a;
