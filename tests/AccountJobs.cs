@@ -22,7 +22,7 @@ public class AccountJobs
                          "click Menu/SongLoaded/PowerUp\nclick Menu/SongLoaded/Popup/IMMUNITY\nwait 1\nclick Menu/SongLoaded/Play\nwait 30\n";
 
     [Fact]
-    public void Job11_AwardReportedOncePopsUpAfterDelay_AwardsScreenListsCategoriesAndRelaysOut()
+    public void AwardReportedOncePopsUpAfterDelay_AwardsScreenListsCategoriesAndRelaysOut()
     {
         using var s = new ServerStandIn();
         string data = Paths.NewData();
@@ -55,7 +55,7 @@ public class AccountJobs
     }
 
     [Fact]
-    public void Job12_LeaderboardRowsWithRankAvatarFlag_PlayerRowMarked_PlayGamesButton()
+    public void LeaderboardRowsWithRankAvatarFlag_PlayerRowMarked_PlayGamesButton()
     {
         using var s = new ServerStandIn();
         foreach (var (name, score, avatar, country) in new[] { ("Zed", 900, "3", "fr"), ("Yan", 500, "5", "de") })
@@ -79,7 +79,7 @@ public class AccountJobs
     }
 
     [Fact]
-    public void Job13_SettingsNicknameSlidersLanguageAnimsProfileAndSocialLinks()
+    public void SettingsNicknameSlidersLanguageAnimsProfileAndSocialLinks()
     {
         using var s = new ServerStandIn();
         string a = Paths.NewData(), b = Paths.NewData();
@@ -130,7 +130,7 @@ public class AccountJobs
     }
 
     [Fact]
-    public void Job14_AvatarPickerOffersFacebookPictureAndBuiltIns_ChoiceSaved()
+    public void AvatarPickerOffersFacebookPictureAndBuiltIns_ChoiceSaved()
     {
         using var s = new ServerStandIn();
         string data = Paths.NewData();
@@ -154,7 +154,7 @@ public class AccountJobs
     }
 
     [Fact]
-    public void Job15_CountryPickerListsCountriesWithFlags_ChoiceSaved()
+    public void CountryPickerListsCountriesWithFlags_ChoiceSaved()
     {
         using var s = new ServerStandIn();
         string data = Paths.NewData();
@@ -173,7 +173,7 @@ public class AccountJobs
     }
 
     [Fact]
-    public void Job17_ShopWarnsWithoutLinkedAccount_BillingUnpaidGrantsNothing_AdOfferShown_Restore()
+    public void ShopWarnsWithoutLinkedAccount_BillingUnpaidGrantsNothing_AdOfferShown_Restore()
     {
         using var s = new ServerStandIn(40);
         string data = Paths.NewData();
@@ -199,7 +199,7 @@ public class AccountJobs
     }
 
     [Fact]
-    public void Job19_SharingCarriesTheRoundText_ShareCountDrivesAwards()
+    public void SharingCarriesTheRoundText_ShareCountDrivesAwards()
     {
         using var s = new ServerStandIn(100);
         string data = Paths.NewData();
@@ -224,7 +224,7 @@ public class AccountJobs
     }
 
     [Fact]
-    public void Job23_ValueChangedBehindObscuredPrefsReadsAsDefault()
+    public void ValueChangedBehindObscuredPrefsReadsAsDefault()
     {
         using var s = new ServerStandIn();
         string data = Paths.NewData();

@@ -73,7 +73,7 @@ static class RoundKit
 public class RoundJobs
 {
     [Fact]
-    public void Job06_RoundJudgesKeysIntoScoreComboAndLivesThenEndsInResults()
+    public void RoundJudgesKeysIntoScoreComboAndLivesThenEndsInResults()
     {
         using var s = new ServerStandIn();
         var offs = new int?[] { 0, 0, 0, 0, null, null, null, null, 0, 0, 0, 0, 0, 0, 0, 0 };
@@ -99,7 +99,7 @@ public class RoundJobs
     }
 
     [Fact]
-    public void Job07_PauseFreezesTheRound_ResumeGoesOn_RestartPlaysTheSongAgain_QuitGoesHome()
+    public void PauseFreezesTheRound_ResumeGoesOn_RestartPlaysTheSongAgain_QuitGoesHome()
     {
         using var s = new ServerStandIn();
         const int shift = 299; // paused from frame 200 to 500
@@ -126,7 +126,7 @@ public class RoundJobs
     }
 
     [Fact]
-    public void Job08_GameOverKeepsTheBestCompletedPercentageAndAddsUpPlayTime()
+    public void GameOverKeepsTheBestCompletedPercentageAndAddsUpPlayTime()
     {
         using var s = new ServerStandIn();
         string data = Paths.NewData();
@@ -151,7 +151,7 @@ public class RoundJobs
     }
 
     [Fact]
-    public void Job09_ResultsShowScorePercentageCoins_SaveTheBest_SubmitTheScore_CompareWithTheOpponent()
+    public void ResultsShowScorePercentageCoins_SaveTheBest_SubmitTheScore_CompareWithTheOpponent()
     {
         using var s = new ServerStandIn();
         string a = Paths.NewData(), b = Paths.NewData();
@@ -190,7 +190,7 @@ public class RoundJobs
     }
 
     [Fact]
-    public void Job10_TutorialShowsItsPanelsOnTheirEventsAndReturnsHomeWithItsAward()
+    public void TutorialShowsItsPanelsOnTheirEventsAndReturnsHomeWithItsAward()
     {
         using var s = new SongServer();
         s.Song("Zed Manual", "title=Zed Manual\nautodownload=0", "h1");
@@ -221,7 +221,7 @@ public class RoundJobs
     }
 
     [Fact]
-    public void Job21_RatePromptOnlyAfterTwentyResults_RateReportsItsAward()
+    public void RatePromptOnlyAfterTwentyResults_RateReportsItsAward()
     {
         using var s = new ServerStandIn();
         string data = Paths.NewData();

@@ -18,7 +18,7 @@ public class ScreenJobs
     static string Value(string look, string path) => Regex.Match(look, Regex.Escape(path) + " \"([^\"]*)\"").Groups[1].Value;
 
     [Fact]
-    public void Job16_Calibration_LightsSlidersTapsResetConfirmAndUndo()
+    public void Calibration_LightsSlidersTapsResetConfirmAndUndo()
     {
         using var s = new ServerStandIn();
         string data = Paths.NewData();
@@ -54,7 +54,7 @@ public class ScreenJobs
     }
 
     [Fact]
-    public void Job18_InterstitialAds_ServerMediationSaved_EveryThirdCall_RestartUsesUnityAds()
+    public void InterstitialAds_ServerMediationSaved_EveryThirdCall_RestartUsesUnityAds()
     {
         using var s = new ServerStandIn();
         string data = Paths.NewData();
@@ -74,7 +74,7 @@ public class ScreenJobs
     }
 
     [Fact]
-    public void Job22_ScreenSize_CamerasRefit_OrientationSwaps_RoundKeepsItsOrientation()
+    public void ScreenSize_CamerasRefit_OrientationSwaps_RoundKeepsItsOrientation()
     {
         using var s = new ServerStandIn();
         string o = Start.Run(Paths.NewData(), s, "wait 3\nlook\nscreen 1920 1080\nlook\nclick Menu/Home/Settings\nclick Menu/Settings/Calibrate\n" +
@@ -98,7 +98,7 @@ public class ScreenJobs
     }
 
     [Fact]
-    public void Job24_TwitterTestScreen_EightButtonsReachTwitter_EscapeQuits()
+    public void TwitterTestScreen_EightButtonsReachTwitter_EscapeQuits()
     {
         using var s = new ServerStandIn();
         string o = Start.Run(Paths.NewData(), s, "wait 2\ngui Post Message\\n(Without Link)\ngui Post Message\\n(With Link)\ngui Post ScreenShot\ngui Follow User\n" +
@@ -115,7 +115,7 @@ public class ScreenJobs
     }
 
     [Fact]
-    public void Job25_SceneWidgets_Coins_WrappedAndCutTexts_Dropdown_ImmersiveMode()
+    public void SceneWidgets_Coins_WrappedAndCutTexts_Dropdown_ImmersiveMode()
     {
         using var s = new ServerStandIn(150);
         string o = Start.Run(Paths.NewData(), s, "wait 3\nlook\nclick Menu/Home/Awards\nwait 0.5\nclick Menu/Awards/List/Award(Clone)\nwait 1\nlook\n" +
@@ -138,7 +138,7 @@ public class ScreenJobs
     }
 
     [Fact]
-    public void Job25_SceneWidgets_DoTheirFrameWork()
+    public void SceneWidgets_DoTheirFrameWork()
     {
         InProcess.LoadScene(true);
         bool anims = Settings.anims;
